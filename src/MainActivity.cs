@@ -637,7 +637,7 @@ namespace BrivaVel
             web_view?.RestoreState(savedInstanceState);
         }
 
-        private static bool IsAppHost(string url)
+        internal static bool IsAppHost(string url)
         {
             var host = Android.Net.Uri.Parse(url)?.Host?.ToLower();
             if (string.IsNullOrEmpty(host)) return false;

@@ -1,0 +1,29 @@
+using Android.App;
+using Android.Content;
+
+namespace BrivaVel.Service
+{
+    public class DownloadBroadcastReceiver : BroadcastReceiver
+    {
+        public override void OnReceive(Context context, Intent intent)
+        {
+            var id = intent.GetLongExtra(DownloadManager.ExtraDownloadId, -1);
+            if (intent.Action != DownloadManager.ActionDownloadComplete || id != MainActivity.LastDownloadID)
+            {
+                return;
+            }
+            var dm = (DownloadManager)context.GetSystemService(Context.DownloadService);
+            var view = new Intent(Intent.ActionView);
+            view.SetDataAndType(dm.GetUriForDownloadedFile(id), dm.GetMimeTypeForDownloadedFile(id));
+            view.AddFlags(ActivityFlags.GrantReadUriPermission | ActivityFlags.NewTask);
+            try
+            {
+                context.StartActivity(view);
+            }
+            catch (ActivityNotFoundException)
+            {
+                context.StartActivity(new Intent(DownloadManager.ActionViewDownloads).AddFlags(ActivityFlags.NewTask));
+            }
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using Android;
+using Android.App;
+using Android.Content;
+using Android.Content.PM;
+using Android.Views;
+using Android.Webkit;
+using Android.Widget;
+using AndroidX.Core.App;
+using AndroidX.Core.Content;
+using Java.Interop;
+using Xamarin.Essentials;
+
+namespace BrivaVel.Service
+{
+    public class LorritiaJSInterface : Java.Lang.Object
+    {
+        private readonly Activity activity;
+        private readonly ProgressBar progressBar;
+
+        public LorritiaJSInterface(Activity activity, ProgressBar progressBar)
+        {
+            this.activity = activity;
+            this.progressBar = progressBar;
+        }
+
+        [JavascriptInterface]
+        [Export("SetPreference")]
+        public void SetPreference(string key, string value)
+        {
+            Preferences.Set(key, value);
+        }
+
+        [JavascriptInterface]
+        [Export("SetTenantUrl")]
+        public void SetTenantUrl(string url)
+        {
+            SecureStorage.SetAsync(Constants.SecureStorage_LastUrlKey, url);
+        }
+
+        [JavascriptInterface]
+        [Export("SetSwipeRefreshEnabled")]
+        public void SetSwipeRefreshEnabled(bool onoff)
+        {
+            activity.RunOnUiThread(() => ((MainActivity)activity).SetSwipeRefreshEnabled(onoff));
+        }
+
+        [JavascriptInterface]
+        [Export("SetLoading")]
+        public void SetLoading(bool loading)
+        {
+            activity.RunOnUiThread(() => progressBar.Visibility = loading ? ViewStates.Visible : ViewStates.Invisible);
+        }
+
+        [JavascriptInterface]
+        [Export("ScanQrCode")]
+        public void ScanQrCode()
+        {
+            if (ContextCompat.CheckSelfPermission(activity, Manifest.Permission.Camera) != Permission.Granted)
+            {
+                ActivityCompat.RequestPermissions(activity, new string[] { Manifest.Permission.Camera }, 02);
+                return;
+            }
+            activity.RunOnUiThread(() => activity.StartActivityForResult(new Intent(activity, typeof(QrScannerActivity)), MainActivity.REQUESTCODE_QrScanner));
+        }
+
+        [JavascriptInterface]
+        [Export("ShowDownloads")]
+        public void ShowDownloads()
+        {
+            activity.RunOnUiThread(() => ((MainActivity)activity).showDownload(null));
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using System;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Provider;
+using Android.Views;
+using Android.Webkit;
+using Android.Widget;
+using AndroidX.Core.Content;
+using AndroidX.SwipeRefreshLayout.Widget;
+
+namespace BrivaVel.Service
+{
+    public class LorritiaWebChromeClient : WebChromeClient
+    {
+        public const int FILECHOOSER_RESET = 0;
+        public const int FILECHOOSER_RESULTCODE = 1;
+
+        private readonly Activity activity;
+        private readonly Action<int, IValueCallback> uploadCallback;
+        private readonly LinearLayout videoLayout;
+        private readonly SwipeRefreshLayout swipeLayout;
+
+        public LorritiaWebChromeClient(Activity activity, Action<int, IValueCallback> uploadCallback, LinearLayout videoLayout, SwipeRefreshLayout swipeLayout)
+        {
+            this.activity = activity;
+            this.uploadCallback = uploadCallback;
+            this.videoLayout = videoLayout;
+            this.swipeLayout = swipeLayout;
+        }
+
+        public override bool OnShowFileChooser(WebView webView, IValueCallback filePathCallback, FileChooserParams fileChooserParams)
+        {
+            uploadCallback(FILECHOOSER_RESET, null);
+            uploadCallback(FILECHOOSER_RESULTCODE, filePathCallback);
+            MainActivity.mUploadMessage9 = filePathCallback;
+
+            var photo = new Java.IO.File(activity.CacheDir, "photo_" + DateTime.Now.Ticks + ".jpg");
+            MainActivity.mCameraPhotoPath = FileProvider.GetUriForFile(activity, activity.PackageName + ".fileprovider", photo);
+            var camera = new Intent(MediaStore.ActionImageCapture);
+            camera.PutExtra(MediaStore.ExtraOutput, MainActivity.mCameraPhotoPath);
+
+            var chooser = Intent.CreateChooser(fileChooserParams.CreateIntent(), "");
+            chooser.PutExtra(Intent.ExtraInitialIntents, new IParcelable[] { camera });
+            activity.StartActivityForResult(chooser, MainActivity.REQUESTCODE_FileChooser);
+            return true;
+        }
+
+        public override void OnShowCustomView(View view, ICustomViewCallback callback)
+        {
+            videoLayout.AddView(view);
+            videoLayout.Visibility = ViewStates.Visible;
+            swipeLayout.Visibility = ViewStates.Gone;
+        }
+
+        public override void OnHideCustomView()
+        {
+            videoLayout.RemoveAllViews();
+            videoLayout.Visibility = ViewStates.Gone;
+            swipeLayout.Visibility = ViewStates.Visible;
+        }
+    }
+}
