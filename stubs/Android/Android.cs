@@ -5,42 +5,29 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Android.App;
 using Android.Content;
-using Android.Content.Res;
 using Android.Graphics;
-using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Views;
 using Android.Webkit;
 
 namespace Android
 {
-    // Stand-in only: the phone's screen and storage.
+    // Stand-in only: the phone's screen, a line a visible effect, and its storage.
     public static class Device
     {
-        public static string DataDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "brivavel-phone");
+        public static string DataDir = System.IO.Path.GetTempPath() + "brivavel-phone";
         public static bool Keyboard;
-        public const int ScreenHeight = 2400, KeyboardHeight = 900;
-        static readonly object screen = new object();
-        public static void Show(string line) { lock (screen) Console.WriteLine(line); }
+        public static void Show(string line) { lock (A) Console.WriteLine(line); }
         internal static readonly XNamespace A = "http://schemas.android.com/apk/res/android";
-        internal static string App(string path) => System.IO.Path.Combine(AppContext.BaseDirectory, path);
+        internal static string App(string path) => AppContext.BaseDirectory + path;
         internal static XElement Manifest => XElement.Load(App("Properties/AndroidManifest.xml"));
         internal static string Data(string path) { var p = System.IO.Path.Combine(DataDir, path); Directory.CreateDirectory(System.IO.Path.GetDirectoryName(p)); return p; }
     }
-
-    public class Manifest
-    {
-        public static class Permission
-        {
-            public const string Camera = "android.permission.CAMERA", PostNotifications = "android.permission.POST_NOTIFICATIONS", ReadExternalStorage = "android.permission.READ_EXTERNAL_STORAGE", WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE";
-        }
-    }
-
+    public class Manifest { public static class Permission { public const string Camera = "android.permission.CAMERA", PostNotifications = "android.permission.POST_NOTIFICATIONS", ReadExternalStorage = "android.permission.READ_EXTERNAL_STORAGE", WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE"; } }
     public static class Resource { public static class Id { public const int Content = 16908290; } }
 }
 
@@ -62,20 +49,9 @@ namespace Java.Lang
     public class Exception : System.Exception { }
 }
 
-namespace Java.IO
-{
-    public class File : Java.Lang.Object
-    {
-        public File(string path) { AbsolutePath = path; }
-        public File(File dir, string name) : this(System.IO.Path.Combine(dir.AbsolutePath, name)) { }
-        public string AbsolutePath { get; }
-    }
-}
+namespace Java.IO { public class File : Java.Lang.Object { public File(string path) { AbsolutePath = path; } public File(File dir, string name) : this(System.IO.Path.Combine(dir.AbsolutePath, name)) { } public readonly string AbsolutePath; } }
 
-namespace Java.Interop
-{
-    public class ExportAttribute : Attribute { public ExportAttribute(string name) { Name = name; } public string Name { get; } }
-}
+namespace Java.Interop { public class ExportAttribute : Attribute { public ExportAttribute(string name) { Name = name; } public readonly string Name; } }
 
 namespace Android.Net
 {
@@ -92,33 +68,22 @@ namespace Android.Net
 namespace Android.OS
 {
     public interface IParcelable { }
-    public class Bundle : Java.Lang.Object
-    {
-        internal readonly Dictionary<string, object> Map = new Dictionary<string, object>();
-        public string GetString(string key) => Map.GetValueOrDefault(key) as string;
-    }
+    public class Bundle : Java.Lang.Object { internal readonly Dictionary<string, object> Map = new Dictionary<string, object>(); public string GetString(string key) => Map.GetValueOrDefault(key) as string; }
     public enum BuildVersionCodes { O = 26, Tiramisu = 33 }
     public static class Build { public static class VERSION { public static readonly BuildVersionCodes SdkInt = BuildVersionCodes.Tiramisu; } }
     public static class Environment { public const string DirectoryDownloads = "Download"; }
 }
 
-namespace Android.Util
-{
-    public static class Log { public static int Error(string tag, string msg) { Console.Error.WriteLine(tag + ": " + msg); return 0; } }
-}
+namespace Android.Util { public static class Log { public static int Error(string tag, string msg) { Console.Error.WriteLine(tag + ": " + msg); return 0; } } }
 
 namespace Android.Graphics
 {
-    public struct Color { readonly int argb; public Color(int argb) { this.argb = argb; } public static Color White => new Color(-1); }
-    public class Rect : Java.Lang.Object { public int Left, Top, Right, Bottom; }
+    public struct Color { public Color(int argb) { } public static Color White => new Color(-1); }
+    public class Rect : Java.Lang.Object { public int Bottom; }
     public class Bitmap : Java.Lang.Object { }
 }
 
-namespace Android.Graphics.Drawables
-{
-    public class Drawable : Java.Lang.Object { }
-    public class ColorDrawable : Drawable { public ColorDrawable(Color color) { } }
-}
+namespace Android.Graphics.Drawables { public class ColorDrawable : Java.Lang.Object { public ColorDrawable(Color color) { } } }
 
 namespace Android.Content.PM
 {
@@ -127,21 +92,15 @@ namespace Android.Content.PM
     public enum Permission { Denied = -1, Granted = 0 }
 }
 
-namespace Android.Content.Res
-{
-    public class Resources : Java.Lang.Object
-    {
-        readonly Context context;
-        internal Resources(Context context) { this.context = context; }
-        public string GetText(int id) => context.Value("String", id);
-    }
-}
+namespace Android.Content.Res { public class Resources : Java.Lang.Object { readonly Context context; internal Resources(Context c) { context = c; } public string GetText(int id) => context.Value("String", id); } }
 
 namespace Android.Content
 {
     [Flags] public enum ActivityFlags { GrantReadUriPermission = 1, NewTask = 268435456 }
     public class ActivityNotFoundException : System.Exception { }
     public class DialogClickEventArgs : EventArgs { }
+    public abstract class BroadcastReceiver : Java.Lang.Object { public abstract void OnReceive(Context context, Intent intent); }
+    public class IntentFilter : Java.Lang.Object { public IntentFilter(string action) { Action = action; } internal readonly string Action; }
 
     public class Context : Java.Lang.Object
     {
@@ -149,7 +108,7 @@ namespace Android.Content
         static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter, Context Context)> receivers = new List<(BroadcastReceiver, IntentFilter, Context)>();
         public Context BaseContext => this;
         public string PackageName => (string)Device.Manifest.Attribute("package");
-        public Resources Resources => new Resources(this);
+        public Res.Resources Resources => new Res.Resources(this);
         public ContentResolver ContentResolver { get; } = new ContentResolver();
         public Java.IO.File CacheDir => new Java.IO.File(System.IO.Path.GetDirectoryName(Device.Data("cache/")));
         public Java.Lang.Object GetSystemService(string name) => name == DownloadService ? DownloadManager.Instance : new NotificationManager();
@@ -159,41 +118,31 @@ namespace Android.Content
         internal static void Broadcast(Intent intent) { lock (receivers) foreach (var r in receivers.Where(r => r.Filter.Action == intent.Action).ToList()) r.Receiver.OnReceive(r.Context, intent); }
         internal Type R(string type) => GetType().Assembly.GetType(GetType().Namespace + ".Resource+" + type);
         internal string Name(string type, int id) => R(type).GetFields().First(f => (int)f.GetValue(null) == id).Name;
-        internal string Value(string type, int id) => Directory.GetFiles(Device.App("Resources/values")).SelectMany(f => XElement.Load(f).Elements(type.ToLowerInvariant())).First(e => (string)e.Attribute("name") == Name(type, id)).Value;
+        internal string Value(string type, int id) => Directory.GetFiles(Device.App("Resources/values")).SelectMany(f => XElement.Load(f).Elements(type.ToLower())).First(e => (string)e.Attribute("name") == Name(type, id)).Value;
     }
-
-    public abstract class BroadcastReceiver : Java.Lang.Object { public abstract void OnReceive(Context context, Intent intent); }
-    public class IntentFilter : Java.Lang.Object { public IntentFilter(string action) { Action = action; } internal string Action { get; } }
 
     public class Intent : Java.Lang.Object, IParcelable
     {
-        public const string ActionSend = "android.intent.action.SEND", ActionSendMultiple = "android.intent.action.SEND_MULTIPLE", ActionView = "android.intent.action.VIEW", ActionGetContent = "android.intent.action.GET_CONTENT", ActionChooser = "android.intent.action.CHOOSER";
-        public const string CategoryDefault = "android.intent.category.DEFAULT", CategoryOpenable = "android.intent.category.OPENABLE";
-        public const string ExtraText = "android.intent.extra.TEXT", ExtraStream = "android.intent.extra.STREAM", ExtraIntent = "android.intent.extra.INTENT", ExtraInitialIntents = "android.intent.extra.INITIAL_INTENTS", ExtraAllowMultiple = "android.intent.extra.ALLOW_MULTIPLE";
+        public const string ActionSend = "android.intent.action.SEND", ActionSendMultiple = "android.intent.action.SEND_MULTIPLE", ActionView = "android.intent.action.VIEW", ActionGetContent = "android.intent.action.GET_CONTENT", ActionChooser = "android.intent.action.CHOOSER", CategoryDefault = "android.intent.category.DEFAULT";
+        public const string ExtraText = "android.intent.extra.TEXT", ExtraStream = "android.intent.extra.STREAM", ExtraIntent = "android.intent.extra.INTENT", ExtraInitialIntents = "android.intent.extra.INITIAL_INTENTS";
         public Intent() { }
-        public Intent(string action) { Action = action; }
-        public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
+        public Intent(string action, Android.Net.Uri uri = null) { Action = action; Data = uri; }
         public Intent(Context packageContext, System.Type type) { Component = type; }
-        internal System.Type Component { get; }
-        public string Action { get; set; }
-        public Android.Net.Uri Data { get; set; }
-        public string Type { get; set; }
-        public ClipData ClipData { get; set; }
-        public ActivityFlags Flags { get; set; }
-        public Bundle Extras { get; } = new Bundle();
+        internal readonly System.Type Component;
+        public string Action, Type;
+        public Android.Net.Uri Data;
+        public ClipData ClipData;
+        public readonly Bundle Extras = new Bundle();
         public Intent SetAction(string action) { Action = action; return this; }
         public Intent SetDataAndType(Android.Net.Uri data, string type) { Data = data; Type = type; return this; }
-        public Intent SetType(string type) { Type = type; return this; }
-        public Intent AddCategory(string category) => this;
-        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
+        public Intent AddFlags(ActivityFlags flags) => this;
         public Intent PutExtra(string name, string value) => Put(name, value);
         public Intent PutExtra(string name, long value) => Put(name, value);
-        public Intent PutExtra(string name, bool value) => Put(name, value);
         public Intent PutExtra(string name, IParcelable value) => Put(name, value);
         public Intent PutExtra(string name, IParcelable[] value) => Put(name, value);
         Intent Put(string name, object value) { Extras.Map[name] = value; return this; }
         public string GetStringExtra(string name) => Extras.GetString(name);
-        public long GetLongExtra(string name, long defaultValue) => Extras.Map.GetValueOrDefault(name, defaultValue) as long? ?? defaultValue;
+        public long GetLongExtra(string name, long defaultValue) => Extras.Map.GetValueOrDefault(name) as long? ?? defaultValue;
         public Java.Lang.Object GetParcelableExtra(string name) => Extras.Map.GetValueOrDefault(name) as Java.Lang.Object;
         public IParcelable[] GetParcelableArrayExtra(string name) => Extras.Map.GetValueOrDefault(name) as IParcelable[];
         public static Intent CreateChooser(Intent target, string title) => new Intent(ActionChooser).PutExtra(ExtraIntent, target);
@@ -207,18 +156,13 @@ namespace Android.Content
         public void AddItem(Item item) => items.Add(item);
         public int ItemCount => items.Count;
         public Item GetItemAt(int index) => items[index];
-        public class Item : Java.Lang.Object
-        {
-            public Item(string text) { }
-            public Item(Android.Net.Uri uri) { Uri = uri; }
-            public Android.Net.Uri Uri { get; }
-        }
+        public class Item : Java.Lang.Object { public Item(string text) { } public Item(Android.Net.Uri uri) { Uri = uri; } public readonly Android.Net.Uri Uri; }
     }
 
     public class ContentResolver : Java.Lang.Object
     {
         static string PathOf(Android.Net.Uri uri) { var s = uri.ToString(); return s.StartsWith("file://") ? s.Substring(7) : Device.Data(s.Substring(s.IndexOf('/', 10) + 1)); }
-        public Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => new Database.Row(new[] { Provider.IOpenableColumns.DisplayName }, new[] { System.IO.Path.GetFileName(PathOf(uri)) });
+        public Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => new Database.Row(System.IO.Path.GetFileName(PathOf(uri)));
         public string GetType(Android.Net.Uri uri) => MimeTypeMap.Singleton.GetMimeTypeFromExtension(System.IO.Path.GetExtension(PathOf(uri)).TrimStart('.')) ?? "application/octet-stream";
         public Stream OpenInputStream(Android.Net.Uri uri) => File.OpenRead(PathOf(uri));
         public Stream OpenOutputStream(Android.Net.Uri uri) => File.Create(PathOf(uri));
@@ -230,11 +174,11 @@ namespace Android.Database
     public interface ICursor { bool MoveToFirst(); int GetColumnIndex(string columnName); string GetString(int columnIndex); }
     class Row : ICursor
     {
-        readonly string[] columns, values;
-        internal Row(string[] columns, string[] values) { this.columns = columns; this.values = values; }
-        public bool MoveToFirst() => values.Length > 0;
-        public int GetColumnIndex(string columnName) => Array.IndexOf(columns, columnName);
-        public string GetString(int columnIndex) => values[columnIndex];
+        readonly string displayName;
+        internal Row(string displayName) { this.displayName = displayName; }
+        public bool MoveToFirst() => true;
+        public int GetColumnIndex(string columnName) => columnName == Provider.IOpenableColumns.DisplayName ? 0 : -1;
+        public string GetString(int columnIndex) => displayName;
     }
 }
 
@@ -247,32 +191,27 @@ namespace Android.Provider
 namespace Android.Views
 {
     public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
-    [Flags] public enum WindowManagerFlags { Fullscreen = 1024 }
+    public enum WindowManagerFlags { Fullscreen = 1024 }
     public enum Keycode { Back = 4 }
     public class KeyEvent : Java.Lang.Object { public bool IsCanceled { get; set; } }
     public interface IMenu { }
     public interface IMenuItem { }
     public interface ISurfaceHolder { }
-
-    public class ViewTreeObserver : Java.Lang.Object
-    {
-        public event EventHandler GlobalLayout;
-        public void DispatchOnGlobalLayout() => GlobalLayout?.Invoke(this, EventArgs.Empty);
-    }
+    public class ViewTreeObserver : Java.Lang.Object { public event EventHandler GlobalLayout; public void DispatchOnGlobalLayout() => GlobalLayout?.Invoke(this, EventArgs.Empty); }
 
     public class View : Java.Lang.Object
     {
         readonly ViewTreeObserver observer = new ViewTreeObserver();
         internal View Parent;
-        public int Id { get; set; }
-        public ViewStates Visibility { get; set; }
-        public bool Enabled { get; set; } = true;
-        public int Height => Device.ScreenHeight;
+        public int Id;
+        public ViewStates Visibility;
+        public bool Enabled = true;
+        public int Height => 2400;
         public View RootView => Parent?.RootView ?? this;
         public ViewTreeObserver ViewTreeObserver => RootView.observer;
         public event EventHandler Click;
-        public bool PerformClick() { Click?.Invoke(this, EventArgs.Empty); return Click != null; }
-        public void GetWindowVisibleDisplayFrame(Rect outRect) { outRect.Right = 1080; outRect.Bottom = Device.ScreenHeight - (Device.Keyboard ? Device.KeyboardHeight : 0); }
+        public void PerformClick() => Click?.Invoke(this, EventArgs.Empty);
+        public void GetWindowVisibleDisplayFrame(Rect outRect) => outRect.Bottom = Device.Keyboard ? 1500 : 2400;
         public virtual View FindViewById(int id) => Id == id ? this : null;
         public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
     }
@@ -289,14 +228,14 @@ namespace Android.Views
 
     public class SurfaceView : View, ISurfaceHolder { public ISurfaceHolder Holder => this; }
 
-    // Stand-in only for the renderer: flags, background and status bar colour are not drawn.
+    // Stand-in for the window: it keeps its content view; flags and colours are not drawn.
     public class Window : Java.Lang.Object
     {
         internal readonly ViewGroup Content = new ViewGroup { Id = Android.Resource.Id.Content };
-        public Window() { var decor = new ViewGroup(); decor.AddView(Content); DecorView = decor; }
-        public View DecorView { get; }
+        public Window() { DecorView.AddView(Content); }
+        public ViewGroup DecorView { get; } = new ViewGroup();
         public void ClearFlags(WindowManagerFlags flags) { }
-        public void SetBackgroundDrawable(Drawable drawable) { }
+        public void SetBackgroundDrawable(Java.Lang.Object drawable) { }
         public void SetStatusBarColor(Color color) { }
     }
 }
@@ -330,49 +269,32 @@ namespace Android.Hardware
         public void StartPreview() => previewing = true;
         public void StopPreview() => previewing = false;
         public void Release() { if (open == this) open = null; }
-        // Stand-in only: the frame the open camera sees.
+        // Stand-in only: the frame that the open camera sees.
         public static void See(byte[] frame) { var c = open; if (c != null && c.previewing) c.callback?.OnPreviewFrame(frame, c); }
         public interface IPreviewCallback { void OnPreviewFrame(byte[] data, Camera camera); }
-        public class Parameters : Java.Lang.Object { public Size PreviewSize => new Size(640, 480); }
-        public class Size : Java.Lang.Object { public Size(int width, int height) { Width = width; Height = height; } public readonly int Width, Height; }
+        public class Parameters : Java.Lang.Object { public Size PreviewSize => new Size { Width = 640, Height = 480 }; }
+        public class Size : Java.Lang.Object { public int Width, Height; }
     }
 }
 
 namespace Android.App
 {
-    [AttributeUsage(AttributeTargets.Class)]
-    public class ActivityAttribute : Attribute
-    {
-        public string Label { get; set; }
-        public string Theme { get; set; }
-        public bool MainLauncher { get; set; }
-        public Content.PM.LaunchMode LaunchMode { get; set; }
-        public Content.PM.ConfigChanges ConfigurationChanges { get; set; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public class IntentFilterAttribute : Attribute
-    {
-        public IntentFilterAttribute(string[] actions) { }
-        public string[] Categories { get; set; }
-        public string[] DataMimeTypes { get; set; }
-    }
-
+    public class ActivityAttribute : Attribute { public string Label, Theme; public bool MainLauncher; public Content.PM.LaunchMode LaunchMode; public Content.PM.ConfigChanges ConfigurationChanges; }
+    public class IntentFilterAttribute : Attribute { public IntentFilterAttribute(string[] actions) { } public string[] Categories, DataMimeTypes; }
     public enum Result { Canceled = 0, Ok = -1 }
 
     public class Activity : Context
     {
         Activity caller;
         int requestCode;
-        Result resultCode = Result.Canceled;
+        Result resultCode;
         Intent resultData;
-        public Intent Intent { get; set; }
-        public Window Window { get; } = new Window();
-        public bool IsFinishing { get; private set; }
-        // Stand-in only: what the system does with the activity, and what the phone reads.
-        public string Screen { get; private set; }
-        public Intent Pending { get; private set; }
-        public void Create(Intent intent, Bundle state) { Intent = intent; OnCreate(state); if (IsFinishing) return; if (state != null) OnRestoreInstanceState(state); OnResume(); }
+        public Intent Intent;
+        public readonly Window Window = new Window();
+        // Stand-in only: what the system does with the activity, and what the phone reads of it.
+        public string Screen;
+        public Intent Pending;
+        public void Create(Intent intent, Bundle state) { Intent = intent; OnCreate(state); if (Intent == null) return; if (state != null) OnRestoreInstanceState(state); OnResume(); }
         public void Pause() => OnPause();
         public void Resume() { OnRestart(); OnResume(); }
         public void NewIntent(Intent intent) => OnNewIntent(intent);
@@ -394,7 +316,6 @@ namespace Android.App
         public virtual bool OnKeyLongPress(Keycode keyCode, KeyEvent e) => false;
         public virtual bool OnCreateOptionsMenu(IMenu menu) => false;
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
-
         public void SetTheme(int resid) { }
         public void RunOnUiThread(Action action) => action();
         public T FindViewById<T>(int id) where T : View => Window.DecorView.FindViewById<T>(id);
@@ -411,7 +332,7 @@ namespace Android.App
 
         View Inflate(XElement e)
         {
-            var view = (View)Activator.CreateInstance(typeof(View).Assembly.GetTypes().First(t => t.Name == e.Name.LocalName.Split('.').Last() && typeof(View).IsAssignableFrom(t)));
+            var view = (View)Activator.CreateInstance(typeof(View).Assembly.GetTypes().First(t => t.Name == e.Name.LocalName.Split('.').Last()));
             var id = (string)e.Attribute(Device.A + "id");
             if (id != null) view.Id = (int)R("Id").GetField(id.Split('/')[1]).GetValue(null);
             view.Visibility = Enum.Parse<ViewStates>((string)e.Attribute(Device.A + "visibility") ?? "visible", true);
@@ -431,7 +352,7 @@ namespace Android.App
 
         public void Finish()
         {
-            IsFinishing = true;
+            Intent = null;
             Device.Show("finish: " + GetType().Name);
             OnDestroy();
             caller?.Answer(resultCode, resultData);
@@ -439,12 +360,7 @@ namespace Android.App
     }
 
     public enum NotificationImportance { Default = 3 }
-    public class NotificationChannel : Java.Lang.Object
-    {
-        public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; }
-        public string Id { get; }
-        public string Description { get; set; }
-    }
+    public class NotificationChannel : Java.Lang.Object { public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; } public readonly string Id; public string Description; }
     public class NotificationManager : Java.Lang.Object { public void CreateNotificationChannel(NotificationChannel channel) => Device.Show("notification channel: " + channel.Id); }
 
     public class Dialog : Java.Lang.Object
@@ -464,8 +380,8 @@ namespace Android.App
             readonly Context context;
             readonly AlertDialog dialog = new AlertDialog();
             public Builder(Context context) { this.context = context; }
-            public Builder SetMessage(string message) { dialog.Message = message; return this; }
-            public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) { dialog.Button = context.Resources.GetText(textId); dialog.Click = handler; return this; }
+            public void SetMessage(string message) => dialog.Message = message;
+            public void SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) { dialog.Button = context.Resources.GetText(textId); dialog.Click = handler; }
             public AlertDialog Create() => dialog;
         }
     }
@@ -475,72 +391,61 @@ namespace Android.App
     {
         public const string ActionDownloadComplete = "android.intent.action.DOWNLOAD_COMPLETE", ActionViewDownloads = "android.intent.action.VIEW_DOWNLOADS", ExtraDownloadId = "extra_download_id";
         internal static readonly DownloadManager Instance = new DownloadManager();
-        readonly Dictionary<long, (string Path, string Type)> done = new Dictionary<long, (string, string)>();
-        long last;
+        readonly List<Request> requests = new List<Request>();
 
         public long Enqueue(Request request)
         {
-            var id = Interlocked.Increment(ref last);
-            var path = Device.Data(System.IO.Path.Combine(request.Dir, request.SubPath));
+            long id;
+            lock (requests) { requests.Add(request); id = requests.Count; }
             Task.Run(() =>
             {
                 var message = new HttpRequestMessage(HttpMethod.Get, request.Uri.ToString());
                 foreach (var h in request.Headers) message.Headers.TryAddWithoutValidation(h.Key, h.Value);
-                using (var client = new HttpClient(new HttpClientHandler { UseCookies = false }))
-                using (var body = client.Send(message).EnsureSuccessStatusCode().Content.ReadAsStream())
-                using (var file = File.Create(path)) body.CopyTo(file);
-                lock (done) done[id] = (path, request.MimeType);
+                using (var body = new HttpClient(new HttpClientHandler { UseCookies = false }).Send(message).EnsureSuccessStatusCode().Content.ReadAsStream())
+                using (var file = File.Create(Device.Data(request.Path))) body.CopyTo(file);
                 Device.Show("download complete: " + request.Title);
                 Context.Broadcast(new Intent(ActionDownloadComplete).PutExtra(ExtraDownloadId, id));
             });
             return id;
         }
 
-        public Android.Net.Uri GetUriForDownloadedFile(long id) { lock (done) return Android.Net.Uri.Parse("file://" + done[id].Path); }
-        public string GetMimeTypeForDownloadedFile(long id) { lock (done) return done[id].Type; }
+        public Android.Net.Uri GetUriForDownloadedFile(long id) { lock (requests) return Android.Net.Uri.Parse("file://" + Device.Data(requests[(int)id - 1].Path)); }
+        public string GetMimeTypeForDownloadedFile(long id) { lock (requests) return requests[(int)id - 1].MimeType; }
 
         public class Request : Java.Lang.Object
         {
             internal readonly Android.Net.Uri Uri;
             internal readonly Dictionary<string, string> Headers = new Dictionary<string, string>();
-            internal string MimeType, Title, Dir, SubPath;
+            internal string MimeType, Title, Path;
             public Request(Android.Net.Uri uri) { Uri = uri; }
             public void AllowScanningByMediaScanner() { }
-            public Request SetMimeType(string mimeType) { MimeType = mimeType; return this; }
-            public Request AddRequestHeader(string header, string value) { Headers[header] = value; return this; }
-            public Request SetTitle(string title) { Title = title; return this; }
-            public Request SetDestinationInExternalPublicDir(string dirType, string subPath) { Dir = dirType; SubPath = subPath; return this; }
-            public Request SetNotificationVisibility(DownloadVisibility visibility) => this;
+            public void SetMimeType(string mimeType) => MimeType = mimeType;
+            public void AddRequestHeader(string header, string value) => Headers[header] = value;
+            public void SetTitle(string title) => Title = title;
+            public void SetDestinationInExternalPublicDir(string dirType, string subPath) => Path = dirType + "/" + subPath;
+            public void SetNotificationVisibility(DownloadVisibility visibility) { }
         }
     }
 }
 
 namespace Android.Webkit
 {
-    [AttributeUsage(AttributeTargets.Method)] public class JavascriptInterfaceAttribute : Attribute { }
+    public class JavascriptInterfaceAttribute : Attribute { }
     public enum CacheModes { Normal = 0 }
     public enum ClientError { Connect = -6 }
     public interface IValueCallback { void OnReceiveValue(Java.Lang.Object value); }
 
     public class WebSettings : Java.Lang.Object
     {
-        public bool JavaScriptEnabled { get; set; }
-        public bool JavaScriptCanOpenWindowsAutomatically { get; set; }
-        public bool DomStorageEnabled { get; set; }
-        public bool AllowContentAccess { get; set; }
-        public bool AllowFileAccess { get; set; }
-        public CacheModes CacheMode { get; set; }
-        public string UserAgentString { get; set; } = "Mozilla/5.0 (Linux; Android 13; Phone; wv) AppleWebKit/537.36 (KHTML, like Gecko) Version/4.0 Chrome/120.0.0.0 Mobile Safari/537.36";
+        public bool JavaScriptEnabled, JavaScriptCanOpenWindowsAutomatically, DomStorageEnabled, AllowContentAccess, AllowFileAccess;
+        public CacheModes CacheMode;
+        public string UserAgentString = "Mozilla/5.0 (Linux; Android 13; Phone; wv) AppleWebKit/537.36 (KHTML, like Gecko) Version/4.0 Chrome/120.0.0.0 Mobile Safari/537.36";
     }
 
     public class DownloadEventArgs : EventArgs
     {
-        public DownloadEventArgs(string url, string userAgent, string contentDisposition, string mimetype, long contentLength) { Url = url; UserAgent = userAgent; ContentDisposition = contentDisposition; Mimetype = mimetype; ContentLength = contentLength; }
-        public string Url { get; }
-        public string UserAgent { get; }
-        public string ContentDisposition { get; }
-        public string Mimetype { get; }
-        public long ContentLength { get; }
+        public DownloadEventArgs(string url, string userAgent, string contentDisposition, string mimetype) { Url = url; UserAgent = userAgent; ContentDisposition = contentDisposition; Mimetype = mimetype; }
+        public readonly string Url, UserAgent, ContentDisposition, Mimetype;
     }
 
     public class WebViewClient : Java.Lang.Object
@@ -556,7 +461,7 @@ namespace Android.Webkit
         public virtual bool OnShowFileChooser(WebView webView, IValueCallback filePathCallback, FileChooserParams fileChooserParams) => false;
         public virtual void OnShowCustomView(View view, ICustomViewCallback callback) { }
         public virtual void OnHideCustomView() { }
-        public interface ICustomViewCallback { void OnCustomViewHidden(); }
+        public interface ICustomViewCallback { }
         public abstract class FileChooserParams : Java.Lang.Object
         {
             public abstract Intent CreateIntent();
@@ -575,15 +480,14 @@ namespace Android.Webkit
 
     public static class URLUtil
     {
-        public static string GuessFileName(string url, string contentDisposition, string mimeType) =>
-            System.Net.Http.Headers.ContentDispositionHeaderValue.TryParse(contentDisposition, out var d) && d.FileName != null ? d.FileName.Trim('"') : new System.Uri(url).Segments.Last();
+        public static string GuessFileName(string url, string contentDisposition, string mimeType) => System.Net.Http.Headers.ContentDispositionHeaderValue.TryParse(contentDisposition, out var d) && d.FileName != null ? d.FileName.Trim('"') : new System.Uri(url).Segments.Last();
     }
 
     public class MimeTypeMap : Java.Lang.Object
     {
-        static readonly Dictionary<string, string> types = new Dictionary<string, string> { ["txt"] = "text/plain", ["html"] = "text/html", ["png"] = "image/png", ["jpg"] = "image/jpeg", ["pdf"] = "application/pdf", ["mp4"] = "video/mp4" };
+        static readonly Dictionary<string, string> types = new Dictionary<string, string> { ["txt"] = "text/plain", ["html"] = "text/html", ["png"] = "image/png", ["jpg"] = "image/jpeg", ["pdf"] = "application/pdf" };
         public static MimeTypeMap Singleton { get; } = new MimeTypeMap();
-        public string GetMimeTypeFromExtension(string extension) => types.GetValueOrDefault(extension.ToLowerInvariant());
+        public string GetMimeTypeFromExtension(string extension) => types.GetValueOrDefault(extension.ToLower());
     }
 
     public class WebView : ViewGroup
@@ -594,7 +498,7 @@ namespace Android.Webkit
         WebViewClient client = new WebViewClient();
         WebChromeClient chrome = new WebChromeClient();
         int at = -1;
-        public WebSettings Settings { get; } = new WebSettings();
+        public readonly WebSettings Settings = new WebSettings();
         public string Url => at < 0 ? null : history[at];
         public event EventHandler<DownloadEventArgs> Download;
         public void SetWebViewClient(WebViewClient c) => client = c;
@@ -605,18 +509,18 @@ namespace Android.Webkit
         public bool CanGoBack() => at > 0;
         public void GoBack() => Open(history[--at], false);
         public void SaveState(Bundle outState) => outState.Map["webview"] = (history.ToList(), at);
-        public void RestoreState(Bundle inState) { var (h, i) = ((List<string>, int))inState.Map["webview"]; history.AddRange(h); at = i; if (at >= 0) Open(history[at], false); }
+        public void RestoreState(Bundle inState) { (var h, at) = ((List<string>, int))inState.Map["webview"]; history.AddRange(h); Open(history[at], false); }
 
         // Stand-in only: what the page and its user do.
         public void Tap(string url) { if (!client.ShouldOverrideUrlLoading(this, url)) LoadUrl(url); }
+        public void Upload() => chrome.OnShowFileChooser(this, new PageFiles(), new FileInput());
+        public void Fullscreen(bool on) { if (on) chrome.OnShowCustomView(new View(), null); else chrome.OnHideCustomView(); }
         public void CallJs(string interfaceName, string method, string[] args)
         {
             var bridge = bridges[interfaceName];
             var m = bridge.GetType().GetMethods().First(x => x.IsDefined(typeof(JavascriptInterfaceAttribute)) && x.GetCustomAttribute<Java.Interop.ExportAttribute>()?.Name == method);
             m.Invoke(bridge, m.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType)).ToArray());
         }
-        public void Upload() => chrome.OnShowFileChooser(this, new PageFiles(), new FileInput());
-        public void Fullscreen(bool on) { if (on) chrome.OnShowCustomView(new View(), null); else chrome.OnHideCustomView(); }
 
         void Open(string url, bool push)
         {
@@ -627,24 +531,13 @@ namespace Android.Webkit
             try { response = http.Send(request); }
             catch (System.Exception e) { client.OnReceivedError(this, ClientError.Connect, e.Message, url); return; }
             var content = response.Content.Headers;
-            if (content.ContentDisposition?.DispositionType == "attachment")
-            {
-                Download?.Invoke(this, new DownloadEventArgs(url, Settings.UserAgentString, content.ContentDisposition.ToString(), content.ContentType?.MediaType, content.ContentLength ?? 0));
-                return;
-            }
+            if (content.ContentDisposition?.DispositionType == "attachment") { Download?.Invoke(this, new DownloadEventArgs(url, Settings.UserAgentString, content.ContentDisposition.ToString(), content.ContentType?.MediaType)); return; }
             if (push) { history.RemoveRange(at + 1, history.Count - at - 1); history.Add(url); at++; }
             Device.Show($"page: {url} ({(int)response.StatusCode})");
             client.OnPageFinished(this, url);
         }
 
-        class FileInput : WebChromeClient.FileChooserParams
-        {
-            public override Intent CreateIntent() => new Intent(Intent.ActionGetContent).AddCategory(Intent.CategoryOpenable).SetType("*/*").PutExtra(Intent.ExtraAllowMultiple, true);
-        }
-
-        class PageFiles : Java.Lang.Object, IValueCallback
-        {
-            public void OnReceiveValue(Java.Lang.Object value) => Device.Show("page got files: " + (value?.Items?.Length > 0 ? string.Join(" ", value.Items) : "none"));
-        }
+        class FileInput : WebChromeClient.FileChooserParams { public override Intent CreateIntent() => new Intent(Intent.ActionGetContent) { Type = "*/*" }; }
+        class PageFiles : Java.Lang.Object, IValueCallback { public void OnReceiveValue(Java.Lang.Object value) => Device.Show("page got files: " + (value?.Items?.Length > 0 ? string.Join(" ", value.Items) : "none")); }
     }
 }

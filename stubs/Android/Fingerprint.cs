@@ -10,19 +10,11 @@ namespace Plugin.Fingerprint.Abstractions
     public class AuthenticationRequestConfiguration
     {
         public AuthenticationRequestConfiguration(string title, string reason) { Title = title; Reason = reason; }
-        public string Title { get; }
-        public string Reason { get; }
-        public bool AllowAlternativeAuthentication { get; set; }
+        public readonly string Title, Reason;
+        public bool AllowAlternativeAuthentication;
     }
 
-    public enum FingerprintAuthenticationResultStatus { Unknown, Succeeded, Failed }
-
-    public class FingerprintAuthenticationResult
-    {
-        public bool Authenticated => Status == FingerprintAuthenticationResultStatus.Succeeded;
-        public FingerprintAuthenticationResultStatus Status { get; set; }
-        public string ErrorMessage { get; set; }
-    }
+    public class FingerprintAuthenticationResult { public bool Authenticated; public string Status, ErrorMessage; }
 }
 
 namespace Plugin.Fingerprint
@@ -35,25 +27,16 @@ namespace Plugin.Fingerprint
 
     public class FingerprintSensor
     {
-        // Stand-in only: whether a finger is enrolled, and the user's answer to the shown prompt.
+        // Stand-in only: whether a finger is enrolled (the phone has a screen lock), and the user's answer to the shown prompt.
         public static bool Enrolled = true;
-        public const bool ScreenLock = true;
         static TaskCompletionSource<FingerprintAuthenticationResult> prompt;
-
-        public Task<bool> IsAvailableAsync(bool allowAlternativeAuthentication = false) => Task.FromResult(Enrolled || allowAlternativeAuthentication && ScreenLock);
-
-        public Task<FingerprintAuthenticationResult> AuthenticateAsync(AuthenticationRequestConfiguration authRequestConfig)
+        public Task<bool> IsAvailableAsync(bool allowAlternativeAuthentication) => Task.FromResult(Enrolled || allowAlternativeAuthentication);
+        public Task<FingerprintAuthenticationResult> AuthenticateAsync(AuthenticationRequestConfiguration config)
         {
             prompt = new TaskCompletionSource<FingerprintAuthenticationResult>();
-            Device.Show($"fingerprint: {authRequestConfig.Title} - {authRequestConfig.Reason}");
+            Device.Show($"fingerprint: {config.Title} - {config.Reason}");
             return prompt.Task;
         }
-
-        public static void Answer(bool ok)
-        {
-            var p = prompt;
-            prompt = null;
-            p?.SetResult(new FingerprintAuthenticationResult { Status = ok ? FingerprintAuthenticationResultStatus.Succeeded : FingerprintAuthenticationResultStatus.Failed, ErrorMessage = ok ? null : "Fingerprint not recognized" });
-        }
+        public static void Answer(bool ok) => prompt?.TrySetResult(new FingerprintAuthenticationResult { Authenticated = ok, Status = ok ? "Succeeded" : "Failed", ErrorMessage = ok ? null : "Not recognized" });
     }
 }

@@ -1,5 +1,6 @@
-// Stand-in for the phone: plays the system's and the user's part around the app. The program's start.
+// Stand-in for the phone: plays the system's and the user's part around the app; the program's start.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Android;
@@ -14,25 +15,26 @@ using AndroidX.SwipeRefreshLayout.Widget;
 using BrivaVel;
 using Google.Android.Material.FloatingActionButton;
 using Plugin.Fingerprint;
-
 using ZXing.QrCode;
 
 namespace StandIn
 {
     public sealed class Phone : IDisposable
     {
+        private readonly Dictionary<string, Action<string[]>> commands;
         private Portal portal;
 
         public MainActivity App { get; private set; }
 
         public string Url { get; private set; }
 
+        private WebView Web => App.FindViewById<WebView>(BrivaVel.Resource.Id.web_view);
+
         public static void Main(string[] args)
         {
             using (var phone = Start(args, Device.DataDir))
             {
-                string line;
-                while ((line = Console.ReadLine()) != null)
+                for (string line; (line = Console.ReadLine()) != null;)
                 {
                     phone.Do(line);
                 }
@@ -42,6 +44,8 @@ namespace StandIn
         public static Phone Start(string[] args, string dataDir)
         {
             Device.DataDir = dataDir;
+            Device.Keyboard = false;
+            FingerprintSensor.Enrolled = true;
             var phone = new Phone { Url = args.FirstOrDefault(a => a != "--select") };
             if (phone.Url == null)
             {
@@ -51,139 +55,98 @@ namespace StandIn
             Constants.AppUrls = Constants.AppUrls.Append(new Uri(phone.Url).Host).ToArray();
             Constants.MainUrl = args.Contains("--select") ? null : phone.Url;
             Constants.TenantSelectionUrl = args.Contains("--select") ? phone.Url : null;
-            phone.Launch(new Intent());
+            phone.Launch(null, null);
             return phone;
         }
 
-        private void Launch(Intent intent)
+        private Phone()
         {
-            App = new MainActivity();
-            App.Create(intent, null);
+            commands = new Dictionary<string, Action<string[]>>
+            {
+                ["open"] = a => App.NewIntent(Link(a[0])),
+                ["restart"] = a => { App.Pause(); App.Destroy(); Launch(Link(a.FirstOrDefault()), null); },
+                ["recreate"] = a => { App.Pause(); var state = App.Save(); App.Destroy(); Launch(App.Intent, state); },
+                ["share"] = a => App.NewIntent(Share(a.Select(File).ToArray())),
+                ["sharetext"] = a => App.NewIntent(new Intent(Intent.ActionSend) { Type = "text/plain", ClipData = new ClipData("text", null, new ClipData.Item(a[0])) }.PutExtra(Intent.ExtraText, string.Join(" ", a))),
+                ["tap"] = a => Web.Tap(a[0]),
+                ["js"] = a => Web.CallJs("JSCS", a[0], a[1..]),
+                ["upload"] = a => Web.Upload(),
+                ["pick"] = a => App.Answer(Result.Ok, a.Length > 1 ? new Intent { ClipData = Clip(a.Select(File).ToArray()) } : new Intent { Data = File(a[0]) }),
+                ["photo"] = a => Photo(),
+                ["cancel"] = a => App.Answer(Result.Canceled, null),
+                ["qr"] = a => Camera.See(Frame(string.Join(" ", a))),
+                ["video"] = a => Web.Fullscreen(true),
+                ["endvideo"] = a => Web.Fullscreen(false),
+                ["keyboard"] = a => { Device.Keyboard = a[0] == "open"; App.Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout(); },
+                ["back"] = a => App.OnKeyUp(Keycode.Back, new KeyEvent()),
+                ["longback"] = a => { App.OnKeyLongPress(Keycode.Back, new KeyEvent()); App.OnKeyUp(Keycode.Back, new KeyEvent { IsCanceled = true }); },
+                ["refresh"] = a => App.FindViewById<SwipeRefreshLayout>(BrivaVel.Resource.Id.mySwipeRefreshlayout).Pull(),
+                ["pause"] = a => App.Pause(),
+                ["resume"] = a => App.Resume(),
+                ["finger"] = a => { if (FingerprintSensor.Enrolled = a[0] != "none") FingerprintSensor.Answer(a[0] == "ok"); },
+                ["press"] = a => Dialog.Press(),
+                ["retry"] = a => App.FindViewById<FloatingActionButton>(BrivaVel.Resource.Id.fab).PerformClick(),
+                ["look"] = a => { Device.Show("screen: " + App.Screen); Look(App.Window.DecorView); Device.Show("page: " + Web?.Url); },
+            };
         }
 
         public void Do(string line)
         {
-            var word = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            var rest = word.Skip(1).ToArray();
-            var web = App.FindViewById<WebView>(BrivaVel.Resource.Id.web_view);
-            switch (word.FirstOrDefault())
+            var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || !commands.TryGetValue(words[0], out var command))
             {
-                case "open":
-                    App.NewIntent(new Intent().PutExtra("rawopenurl", rest[0]));
-                    break;
-                case "restart":
-                    App.Pause();
-                    App.Destroy();
-                    Launch(rest.Length > 0 ? new Intent().PutExtra("rawopenurl", rest[0]) : new Intent());
-                    break;
-                case "recreate":
-                    App.Pause();
-                    var state = App.Save();
-                    App.Destroy();
-                    var intent = App.Intent;
-                    App = new MainActivity();
-                    App.Create(intent, state);
-                    break;
-                case "share":
-                    var uris = rest.Select(f => Android.Net.Uri.Parse("file://" + Path.GetFullPath(f))).ToArray();
-                    var share = new Intent(uris.Length > 1 ? Intent.ActionSendMultiple : Intent.ActionSend) { Type = App.ContentResolver.GetType(uris[0]), ClipData = Clip(uris) };
-                    if (uris.Length > 1) share.PutExtra(Intent.ExtraStream, uris.ToArray<IParcelable>()); else share.PutExtra(Intent.ExtraStream, uris[0]);
-                    App.NewIntent(share);
-                    break;
-                case "sharetext":
-                    var text = string.Join(" ", rest);
-                    App.NewIntent(new Intent(Intent.ActionSend) { Type = "text/plain", ClipData = new ClipData("text", new[] { "text/plain" }, new ClipData.Item(text)) }.PutExtra(Intent.ExtraText, text));
-                    break;
-                case "tap":
-                    web?.Tap(rest[0]);
-                    break;
-                case "js":
-                    web?.CallJs("JSCS", rest[0], rest.Skip(1).ToArray());
-                    break;
-                case "upload":
-                    web?.Upload();
-                    break;
-                case "pick":
-                    var picked = rest.Select(f => Android.Net.Uri.Parse("file://" + Path.GetFullPath(f))).ToArray();
-                    App.Answer(Result.Ok, picked.Length > 1 ? new Intent { ClipData = Clip(picked) } : new Intent { Data = picked[0] });
-                    break;
-                case "photo":
-                    var camera = (Intent)App.Pending.GetParcelableArrayExtra(Intent.ExtraInitialIntents)[0];
-                    using (var photo = App.ContentResolver.OpenOutputStream((Android.Net.Uri)camera.GetParcelableExtra(MediaStore.ExtraOutput)))
-                    {
-                        photo.Write(new byte[] { 0xFF, 0xD8, 0xFF, 0xE0, 0xFF, 0xD9 });
-                    }
-                    App.Answer(Result.Ok, null);
-                    break;
-                case "cancel":
-                    App.Answer(Result.Canceled, null);
-                    break;
-                case "qr":
-                    Camera.See(Frame(string.Join(" ", rest)));
-                    break;
-                case "video":
-                case "endvideo":
-                    web?.Fullscreen(word[0] == "video");
-                    break;
-                case "keyboard":
-                    Device.Keyboard = rest[0] == "open";
-                    App.Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout();
-                    break;
-                case "back":
-                    App.OnKeyUp(Keycode.Back, new KeyEvent());
-                    break;
-                case "longback":
-                    App.OnKeyLongPress(Keycode.Back, new KeyEvent());
-                    App.OnKeyUp(Keycode.Back, new KeyEvent { IsCanceled = true });
-                    break;
-                case "refresh":
-                    App.FindViewById<SwipeRefreshLayout>(BrivaVel.Resource.Id.mySwipeRefreshlayout)?.Pull();
-                    break;
-                case "pause":
-                    App.Pause();
-                    break;
-                case "resume":
-                    App.Resume();
-                    break;
-                case "finger":
-                    FingerprintSensor.Enrolled = rest[0] != "none";
-                    if (FingerprintSensor.Enrolled) FingerprintSensor.Answer(rest[0] == "ok");
-                    break;
-                case "press":
-                    Dialog.Press();
-                    break;
-                case "retry":
-                    App.FindViewById<FloatingActionButton>(BrivaVel.Resource.Id.fab)?.PerformClick();
-                    break;
-                case "look":
-                    Device.Show("screen: " + App.Screen);
-                    Look(App.Window.DecorView);
-                    Device.Show("page: " + web?.Url);
-                    break;
-                default:
-                    Device.Show("commands: open restart recreate share sharetext tap js upload pick photo cancel qr video endvideo keyboard back longback refresh pause resume finger press retry look");
-                    break;
+                Device.Show("commands: " + string.Join(" ", commands.Keys));
+                return;
             }
+            command(words[1..]);
         }
 
-        private static ClipData Clip(Android.Net.Uri[] uris)
+        private void Launch(Intent intent, Bundle state)
         {
-            var clip = new ClipData("files", new string[0], new ClipData.Item(uris[0]));
-            foreach (var uri in uris.Skip(1))
+            App = new MainActivity();
+            App.Create(intent ?? new Intent(), state);
+        }
+
+        private static Intent Link(string link) => link == null ? null : new Intent().PutExtra("rawopenurl", link);
+
+        private static Android.Net.Uri File(string path) => Android.Net.Uri.Parse("file://" + Path.GetFullPath(path));
+
+        private Intent Share(Android.Net.Uri[] files)
+        {
+            var share = new Intent(files.Length > 1 ? Intent.ActionSendMultiple : Intent.ActionSend) { Type = App.ContentResolver.GetType(files[0]), ClipData = Clip(files) };
+            return files.Length > 1 ? share.PutExtra(Intent.ExtraStream, files) : share.PutExtra(Intent.ExtraStream, files[0]);
+        }
+
+        private static ClipData Clip(Android.Net.Uri[] files)
+        {
+            var clip = new ClipData("files", null, new ClipData.Item(files[0]));
+            foreach (var file in files.Skip(1))
             {
-                clip.AddItem(new ClipData.Item(uri));
+                clip.AddItem(new ClipData.Item(file));
             }
             return clip;
         }
 
+        // The camera app: writes a photo to the output that the chooser's camera intent names, then answers.
+        private void Photo()
+        {
+            var camera = (Intent)App.Pending.GetParcelableArrayExtra(Intent.ExtraInitialIntents)[0];
+            using (var photo = App.ContentResolver.OpenOutputStream((Android.Net.Uri)camera.GetParcelableExtra(MediaStore.ExtraOutput)))
+            {
+                photo.Write(new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
+            }
+            App.Answer(Result.Ok, null);
+        }
+
+        // What the camera sees: TEXT as a QR code in a grey NV21 preview frame.
         private static byte[] Frame(string text)
         {
             var size = new Camera.Parameters().PreviewSize;
-            var matrix = new QRCodeWriter().encode(text, ZXing.BarcodeFormat.QR_CODE, size.Width, size.Height);
+            var code = new QRCodeWriter().encode(text, ZXing.BarcodeFormat.QR_CODE, size.Width, size.Height);
             var frame = new byte[size.Width * size.Height * 3 / 2];
             for (var i = 0; i < frame.Length; i++)
             {
-                frame[i] = i >= size.Width * size.Height ? (byte)128 : matrix[i % size.Width, i / size.Width] ? (byte)0 : (byte)255;
+                frame[i] = i >= size.Width * size.Height ? (byte)128 : code[i % size.Width, i / size.Width] ? (byte)0 : (byte)255;
             }
             return frame;
         }

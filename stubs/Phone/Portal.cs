@@ -1,7 +1,6 @@
-// Stand-in for the tenant's web portal: a small HTTP server on 127.0.0.1 with the pages, the session cookie, the share uploads and the files the app uses.
+// Stand-in for the tenant's web portal: an HTTP server on 127.0.0.1 with pages, the session cookie, the share uploads and the files.
 using System;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -17,66 +16,53 @@ namespace StandIn
 
         public Portal(string folder)
         {
-            this.folder = folder;
-            Directory.CreateDirectory(folder);
+            this.folder = Directory.CreateDirectory(folder).FullName;
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             Url = $"http://127.0.0.1:{((IPEndPoint)free.LocalEndpoint).Port}/";
             free.Stop();
             listener.Prefixes.Add(Url);
             listener.Start();
-            Task.Run(Serve);
+            Task.Run(async () =>
+            {
+                while (listener.IsListening)
+                {
+                    var context = await listener.GetContextAsync();
+                    Handle(context.Request, context.Response);
+                }
+            });
         }
 
         public string Url { get; }
 
-        private async Task Serve()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = await listener.GetContextAsync();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                Handle(context.Request, context.Response);
-            }
-        }
-
         private void Handle(HttpListenerRequest request, HttpListenerResponse response)
         {
             Console.WriteLine($"portal: {request.HttpMethod} {request.Url.PathAndQuery}");
-            var path = request.Url.AbsolutePath;
-            var part = path.Split('/');
+            var part = request.Url.AbsolutePath.Split('/');
             var session = request.Cookies["session"] != null;
             var body = Array.Empty<byte>();
-            if (request.HttpMethod == "POST" && path.StartsWith("/api/appsendto/") && part.Length == 6)
+            if (part[1] == "api" && part.Length == 6 && request.HttpMethod == "POST")
             {
+                var name = string.IsNullOrEmpty(request.QueryString["filename"]) ? $"{part[3]}-{part[4]}.txt" : Path.GetFileName(request.QueryString["filename"]);
                 response.StatusCode = session ? 200 : 401;
+                using (var file = session ? File.Create(Path.Combine(folder, name)) : Stream.Null)
+                {
+                    request.InputStream.CopyTo(file);
+                }
                 if (session)
                 {
-                    var name = request.QueryString["filename"];
-                    name = string.IsNullOrEmpty(name) ? $"{part[3]}-{part[4]}.txt" : Path.GetFileName(name);
-                    using (var file = File.Create(Path.Combine(folder, name)))
-                    {
-                        request.InputStream.CopyTo(file);
-                    }
-                    Console.WriteLine($"portal: received {name} ({new FileInfo(Path.Combine(folder, name)).Length} bytes, {request.ContentType}) item {part[4]} of {part[5]}");
+                    Console.WriteLine($"portal: received {name} ({request.ContentLength64} bytes, {request.ContentType}) item {part[4]} of {part[5]}");
                 }
             }
-            else if (path.StartsWith("/files/"))
+            else if (part[1] == "files")
             {
-                var file = Path.Combine(folder, Path.GetFileName(path));
+                var file = Path.Combine(folder, Path.GetFileName(part[2]));
                 response.StatusCode = !session ? 401 : File.Exists(file) ? 200 : 404;
                 if (response.StatusCode == 200)
                 {
                     body = File.ReadAllBytes(file);
                     response.ContentType = MimeTypeMap.Singleton.GetMimeTypeFromExtension(Path.GetExtension(file).TrimStart('.')) ?? "application/octet-stream";
-                    response.AddHeader("Content-Disposition", $"attachment; filename=\"{Path.GetFileName(file)}\"");
+                    response.AddHeader("Content-Disposition", $"attachment; filename=\"{part[2]}\"");
                 }
             }
             else
@@ -86,9 +72,8 @@ namespace StandIn
                     response.AddHeader("Set-Cookie", $"session={Guid.NewGuid():N}; Path=/");
                 }
                 response.ContentType = "text/html";
-                body = Encoding.UTF8.GetBytes($"<html><body><h1>{WebUtility.HtmlEncode(path)}</h1></body></html>");
+                body = Encoding.UTF8.GetBytes($"<html><body>{WebUtility.HtmlEncode(request.Url.AbsolutePath)}</body></html>");
             }
-            response.ContentLength64 = body.Length;
             response.OutputStream.Write(body);
             response.Close();
         }
