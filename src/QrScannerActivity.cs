@@ -28,24 +28,19 @@ namespace BrivaVel
 
         public void OnPreviewFrame(byte[] data, Camera camera)
         {
-            var source = new PlanarYUVLuminanceSource(data, size.Width, size.Height, 0, 0, size.Width, size.Height, false);
-            var result = new QRCodeReader().decode(new BinaryBitmap(new HybridBinarizer(source)));
-            if (result?.Text == null)
+            var frame = new PlanarYUVLuminanceSource(data, size.Width, size.Height, 0, 0, size.Width, size.Height, false);
+            var text = new QRCodeReader().decode(new BinaryBitmap(new HybridBinarizer(frame)))?.Text;
+            if (text != null)
             {
-                return;
+                SetResult(Android.App.Result.Ok, new Intent().PutExtra("scaneddata", text));
+                Finish();
             }
-            var scanned = new Intent();
-            scanned.PutExtra("scaneddata", result.Text);
-            SetResult(Android.App.Result.Ok, scanned);
-            Finish();
         }
 
         protected override void OnDestroy()
         {
-            camera?.SetPreviewCallback(null);
-            camera?.StopPreview();
-            camera?.Release();
-            camera = null;
+            camera.StopPreview();
+            camera.Release();
             base.OnDestroy();
         }
     }

@@ -13,12 +13,10 @@ namespace BrivaVel.Service
                 return;
             }
             var dm = (DownloadManager)context.GetSystemService(Context.DownloadService);
-            var view = new Intent(Intent.ActionView);
-            view.SetDataAndType(dm.GetUriForDownloadedFile(id), dm.GetMimeTypeForDownloadedFile(id));
-            view.AddFlags(ActivityFlags.GrantReadUriPermission | ActivityFlags.NewTask);
+            var view = new Intent(Intent.ActionView).SetDataAndType(dm.GetUriForDownloadedFile(id), dm.GetMimeTypeForDownloadedFile(id));
             try
             {
-                context.StartActivity(view);
+                context.StartActivity(view.AddFlags(ActivityFlags.GrantReadUriPermission | ActivityFlags.NewTask));
             }
             catch (ActivityNotFoundException)
             {

@@ -14,45 +14,40 @@ namespace BrivaVel.Service
 {
     public class LorritiaJSInterface : Java.Lang.Object
     {
-        private readonly Activity activity;
+        private readonly MainActivity activity;
         private readonly ProgressBar progressBar;
 
         public LorritiaJSInterface(Activity activity, ProgressBar progressBar)
         {
-            this.activity = activity;
+            this.activity = (MainActivity)activity;
             this.progressBar = progressBar;
         }
 
-        [JavascriptInterface]
-        [Export("SetPreference")]
+        [JavascriptInterface, Export("SetPreference")]
         public void SetPreference(string key, string value)
         {
             Preferences.Set(key, value);
         }
 
-        [JavascriptInterface]
-        [Export("SetTenantUrl")]
+        [JavascriptInterface, Export("SetTenantUrl")]
         public void SetTenantUrl(string url)
         {
             SecureStorage.SetAsync(Constants.SecureStorage_LastUrlKey, url);
         }
 
-        [JavascriptInterface]
-        [Export("SetSwipeRefreshEnabled")]
+        [JavascriptInterface, Export("SetSwipeRefreshEnabled")]
         public void SetSwipeRefreshEnabled(bool onoff)
         {
-            activity.RunOnUiThread(() => ((MainActivity)activity).SetSwipeRefreshEnabled(onoff));
+            activity.RunOnUiThread(() => activity.SetSwipeRefreshEnabled(onoff));
         }
 
-        [JavascriptInterface]
-        [Export("SetLoading")]
+        [JavascriptInterface, Export("SetLoading")]
         public void SetLoading(bool loading)
         {
             activity.RunOnUiThread(() => progressBar.Visibility = loading ? ViewStates.Visible : ViewStates.Invisible);
         }
 
-        [JavascriptInterface]
-        [Export("ScanQrCode")]
+        [JavascriptInterface, Export("ScanQrCode")]
         public void ScanQrCode()
         {
             if (ContextCompat.CheckSelfPermission(activity, Manifest.Permission.Camera) != Permission.Granted)
@@ -63,11 +58,10 @@ namespace BrivaVel.Service
             activity.RunOnUiThread(() => activity.StartActivityForResult(new Intent(activity, typeof(QrScannerActivity)), MainActivity.REQUESTCODE_QrScanner));
         }
 
-        [JavascriptInterface]
-        [Export("ShowDownloads")]
+        [JavascriptInterface, Export("ShowDownloads")]
         public void ShowDownloads()
         {
-            activity.RunOnUiThread(() => ((MainActivity)activity).showDownload(null));
+            activity.RunOnUiThread(() => activity.showDownload(null));
         }
     }
 }

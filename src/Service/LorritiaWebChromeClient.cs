@@ -17,30 +17,27 @@ namespace BrivaVel.Service
         public const int FILECHOOSER_RESULTCODE = 1;
 
         private readonly Activity activity;
-        private readonly Action<int, IValueCallback> uploadCallback;
+        private readonly Action<int, IValueCallback> upload;
         private readonly LinearLayout videoLayout;
-        private readonly SwipeRefreshLayout swipeLayout;
+        private readonly SwipeRefreshLayout pageLayout;
 
-        public LorritiaWebChromeClient(Activity activity, Action<int, IValueCallback> uploadCallback, LinearLayout videoLayout, SwipeRefreshLayout swipeLayout)
+        public LorritiaWebChromeClient(Activity activity, Action<int, IValueCallback> upload, LinearLayout videoLayout, SwipeRefreshLayout pageLayout)
         {
             this.activity = activity;
-            this.uploadCallback = uploadCallback;
+            this.upload = upload;
             this.videoLayout = videoLayout;
-            this.swipeLayout = swipeLayout;
+            this.pageLayout = pageLayout;
         }
 
         public override bool OnShowFileChooser(WebView webView, IValueCallback filePathCallback, FileChooserParams fileChooserParams)
         {
-            uploadCallback(FILECHOOSER_RESET, null);
-            uploadCallback(FILECHOOSER_RESULTCODE, filePathCallback);
+            upload(FILECHOOSER_RESET, null);
+            upload(FILECHOOSER_RESULTCODE, filePathCallback);
             MainActivity.mUploadMessage9 = filePathCallback;
-
             var photo = new Java.IO.File(activity.CacheDir, "photo_" + DateTime.Now.Ticks + ".jpg");
             MainActivity.mCameraPhotoPath = FileProvider.GetUriForFile(activity, activity.PackageName + ".fileprovider", photo);
-            var camera = new Intent(MediaStore.ActionImageCapture);
-            camera.PutExtra(MediaStore.ExtraOutput, MainActivity.mCameraPhotoPath);
-
-            var chooser = Intent.CreateChooser(fileChooserParams.CreateIntent(), "");
+            var camera = new Intent(MediaStore.ActionImageCapture).PutExtra(MediaStore.ExtraOutput, MainActivity.mCameraPhotoPath);
+            var chooser = Intent.CreateChooser(fileChooserParams.CreateIntent(), null);
             chooser.PutExtra(Intent.ExtraInitialIntents, new IParcelable[] { camera });
             activity.StartActivityForResult(chooser, MainActivity.REQUESTCODE_FileChooser);
             return true;
@@ -50,14 +47,14 @@ namespace BrivaVel.Service
         {
             videoLayout.AddView(view);
             videoLayout.Visibility = ViewStates.Visible;
-            swipeLayout.Visibility = ViewStates.Gone;
+            pageLayout.Visibility = ViewStates.Gone;
         }
 
         public override void OnHideCustomView()
         {
             videoLayout.RemoveAllViews();
             videoLayout.Visibility = ViewStates.Gone;
-            swipeLayout.Visibility = ViewStates.Visible;
+            pageLayout.Visibility = ViewStates.Visible;
         }
     }
 }

@@ -13,6 +13,7 @@ using Android.Graphics;
 using Android.OS;
 using Android.Views;
 using Android.Webkit;
+using Uri = Android.Net.Uri;
 
 namespace Android
 {
@@ -49,7 +50,7 @@ namespace Java.Lang
     public class Exception : System.Exception { }
 }
 
-namespace Java.IO { public class File : Java.Lang.Object { public File(string path) { AbsolutePath = path; } public File(File dir, string name) : this(System.IO.Path.Combine(dir.AbsolutePath, name)) { } public readonly string AbsolutePath; } }
+namespace Java.IO { public class File { public File(string path) { AbsolutePath = path; } public File(File dir, string name) : this(System.IO.Path.Combine(dir.AbsolutePath, name)) { } public readonly string AbsolutePath; } }
 
 namespace Java.Interop { public class ExportAttribute : Attribute { public ExportAttribute(string name) { Name = name; } public readonly string Name; } }
 
@@ -68,7 +69,7 @@ namespace Android.Net
 namespace Android.OS
 {
     public interface IParcelable { }
-    public class Bundle : Java.Lang.Object { internal readonly Dictionary<string, object> Map = new Dictionary<string, object>(); public string GetString(string key) => Map.GetValueOrDefault(key) as string; }
+    public class Bundle { internal readonly Dictionary<string, object> Map = new Dictionary<string, object>(); public string GetString(string key) => Map.GetValueOrDefault(key) as string; }
     public enum BuildVersionCodes { O = 26, Tiramisu = 33 }
     public static class Build { public static class VERSION { public static readonly BuildVersionCodes SdkInt = BuildVersionCodes.Tiramisu; } }
     public static class Environment { public const string DirectoryDownloads = "Download"; }
@@ -79,11 +80,15 @@ namespace Android.Util { public static class Log { public static int Error(strin
 namespace Android.Graphics
 {
     public struct Color { public Color(int argb) { } public static Color White => new Color(-1); }
-    public class Rect : Java.Lang.Object { public int Bottom; }
-    public class Bitmap : Java.Lang.Object { }
+    public class Rect { public int Bottom; }
+    public class Bitmap { }
 }
 
-namespace Android.Graphics.Drawables { public class ColorDrawable : Java.Lang.Object { public ColorDrawable(Color color) { } } }
+namespace Android.Graphics.Drawables
+{
+    public class Drawable { }
+    public class ColorDrawable : Drawable { public ColorDrawable(Color color) { } }
+}
 
 namespace Android.Content.PM
 {
@@ -92,17 +97,17 @@ namespace Android.Content.PM
     public enum Permission { Denied = -1, Granted = 0 }
 }
 
-namespace Android.Content.Res { public class Resources : Java.Lang.Object { readonly Context context; internal Resources(Context c) { context = c; } public string GetText(int id) => context.Value("String", id); } }
+namespace Android.Content.Res { public class Resources { readonly Context context; internal Resources(Context c) { context = c; } public string GetText(int id) => context.Value("String", id); } }
 
 namespace Android.Content
 {
     [Flags] public enum ActivityFlags { GrantReadUriPermission = 1, NewTask = 268435456 }
     public class ActivityNotFoundException : System.Exception { }
     public class DialogClickEventArgs : EventArgs { }
-    public abstract class BroadcastReceiver : Java.Lang.Object { public abstract void OnReceive(Context context, Intent intent); }
-    public class IntentFilter : Java.Lang.Object { public IntentFilter(string action) { Action = action; } internal readonly string Action; }
+    public abstract class BroadcastReceiver { public abstract void OnReceive(Context context, Intent intent); }
+    public class IntentFilter { public IntentFilter(string action) { Action = action; } internal readonly string Action; }
 
-    public class Context : Java.Lang.Object
+    public class Context
     {
         public const string NotificationService = "notification", DownloadService = "download";
         static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter, Context Context)> receivers = new List<(BroadcastReceiver, IntentFilter, Context)>();
@@ -126,15 +131,15 @@ namespace Android.Content
         public const string ActionSend = "android.intent.action.SEND", ActionSendMultiple = "android.intent.action.SEND_MULTIPLE", ActionView = "android.intent.action.VIEW", ActionGetContent = "android.intent.action.GET_CONTENT", ActionChooser = "android.intent.action.CHOOSER", CategoryDefault = "android.intent.category.DEFAULT";
         public const string ExtraText = "android.intent.extra.TEXT", ExtraStream = "android.intent.extra.STREAM", ExtraIntent = "android.intent.extra.INTENT", ExtraInitialIntents = "android.intent.extra.INITIAL_INTENTS";
         public Intent() { }
-        public Intent(string action, Android.Net.Uri uri = null) { Action = action; Data = uri; }
+        public Intent(string action, Uri uri = null) { Action = action; Data = uri; }
         public Intent(Context packageContext, System.Type type) { Component = type; }
         internal readonly System.Type Component;
         public string Action, Type;
-        public Android.Net.Uri Data;
+        public Uri Data;
         public ClipData ClipData;
         public readonly Bundle Extras = new Bundle();
         public Intent SetAction(string action) { Action = action; return this; }
-        public Intent SetDataAndType(Android.Net.Uri data, string type) { Data = data; Type = type; return this; }
+        public Intent SetDataAndType(Uri data, string type) { Data = data; Type = type; return this; }
         public Intent AddFlags(ActivityFlags flags) => this;
         public Intent PutExtra(string name, string value) => Put(name, value);
         public Intent PutExtra(string name, long value) => Put(name, value);
@@ -149,23 +154,23 @@ namespace Android.Content
         public override string ToString() => string.Join(" ", new[] { Action ?? Component?.Name, Data?.ToString(), Type }.Where(s => s != null));
     }
 
-    public class ClipData : Java.Lang.Object
+    public class ClipData
     {
         readonly List<Item> items = new List<Item>();
         public ClipData(string label, string[] mimeTypes, Item item) { items.Add(item); }
         public void AddItem(Item item) => items.Add(item);
         public int ItemCount => items.Count;
         public Item GetItemAt(int index) => items[index];
-        public class Item : Java.Lang.Object { public Item(string text) { } public Item(Android.Net.Uri uri) { Uri = uri; } public readonly Android.Net.Uri Uri; }
+        public class Item { public Item(string text) { } public Item(Uri uri) { Uri = uri; } public readonly Uri Uri; }
     }
 
-    public class ContentResolver : Java.Lang.Object
+    public class ContentResolver
     {
-        static string PathOf(Android.Net.Uri uri) { var s = uri.ToString(); return s.StartsWith("file://") ? s.Substring(7) : Device.Data(s.Substring(s.IndexOf('/', 10) + 1)); }
-        public Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => new Database.Row(System.IO.Path.GetFileName(PathOf(uri)));
-        public string GetType(Android.Net.Uri uri) => MimeTypeMap.Singleton.GetMimeTypeFromExtension(System.IO.Path.GetExtension(PathOf(uri)).TrimStart('.')) ?? "application/octet-stream";
-        public Stream OpenInputStream(Android.Net.Uri uri) => File.OpenRead(PathOf(uri));
-        public Stream OpenOutputStream(Android.Net.Uri uri) => File.Create(PathOf(uri));
+        static string PathOf(Uri uri) { var s = uri.ToString(); return s.StartsWith("file://") ? s.Substring(7) : Device.Data(s.Substring(s.IndexOf('/', 10) + 1)); }
+        public Database.ICursor Query(Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => new Database.Row(System.IO.Path.GetFileName(PathOf(uri)));
+        public string GetType(Uri uri) => MimeTypeMap.Singleton.GetMimeTypeFromExtension(System.IO.Path.GetExtension(PathOf(uri)).TrimStart('.')) ?? "application/octet-stream";
+        public Stream OpenInputStream(Uri uri) => File.OpenRead(PathOf(uri));
+        public Stream OpenOutputStream(Uri uri) => File.Create(PathOf(uri));
     }
 }
 
@@ -193,13 +198,13 @@ namespace Android.Views
     public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
     public enum WindowManagerFlags { Fullscreen = 1024 }
     public enum Keycode { Back = 4 }
-    public class KeyEvent : Java.Lang.Object { public bool IsCanceled { get; set; } }
+    public class KeyEvent { public bool IsCanceled { get; set; } }
     public interface IMenu { }
     public interface IMenuItem { }
     public interface ISurfaceHolder { }
-    public class ViewTreeObserver : Java.Lang.Object { public event EventHandler GlobalLayout; public void DispatchOnGlobalLayout() => GlobalLayout?.Invoke(this, EventArgs.Empty); }
+    public class ViewTreeObserver { public event EventHandler GlobalLayout; public void DispatchOnGlobalLayout() => GlobalLayout?.Invoke(this, EventArgs.Empty); }
 
-    public class View : Java.Lang.Object
+    public class View
     {
         readonly ViewTreeObserver observer = new ViewTreeObserver();
         internal View Parent;
@@ -229,13 +234,13 @@ namespace Android.Views
     public class SurfaceView : View, ISurfaceHolder { public ISurfaceHolder Holder => this; }
 
     // Stand-in for the window: it keeps its content view; flags and colours are not drawn.
-    public class Window : Java.Lang.Object
+    public class Window
     {
         internal readonly ViewGroup Content = new ViewGroup { Id = Android.Resource.Id.Content };
         public Window() { DecorView.AddView(Content); }
         public ViewGroup DecorView { get; } = new ViewGroup();
         public void ClearFlags(WindowManagerFlags flags) { }
-        public void SetBackgroundDrawable(Java.Lang.Object drawable) { }
+        public void SetBackgroundDrawable(Graphics.Drawables.Drawable drawable) { }
         public void SetStatusBarColor(Color color) { }
     }
 }
@@ -246,7 +251,7 @@ namespace Android.Widget
     public class TextView : View { }
     public class LinearLayout : ViewGroup { }
     public enum ToastLength { Short = 0, Long = 1 }
-    public class Toast : Java.Lang.Object
+    public class Toast
     {
         readonly string text;
         Toast(string text) { this.text = text; }
@@ -257,7 +262,7 @@ namespace Android.Widget
 
 namespace Android.Hardware
 {
-    public class Camera : Java.Lang.Object
+    public class Camera
     {
         static Camera open;
         IPreviewCallback callback;
@@ -272,8 +277,8 @@ namespace Android.Hardware
         // Stand-in only: the frame that the open camera sees.
         public static void See(byte[] frame) { var c = open; if (c != null && c.previewing) c.callback?.OnPreviewFrame(frame, c); }
         public interface IPreviewCallback { void OnPreviewFrame(byte[] data, Camera camera); }
-        public class Parameters : Java.Lang.Object { public Size PreviewSize => new Size { Width = 640, Height = 480 }; }
-        public class Size : Java.Lang.Object { public int Width, Height; }
+        public class Parameters { public Size PreviewSize => new Size { Width = 640, Height = 480 }; }
+        public class Size { public int Width, Height; }
     }
 }
 
@@ -360,10 +365,10 @@ namespace Android.App
     }
 
     public enum NotificationImportance { Default = 3 }
-    public class NotificationChannel : Java.Lang.Object { public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; } public readonly string Id; public string Description; }
+    public class NotificationChannel { public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; } public readonly string Id; public string Description; }
     public class NotificationManager : Java.Lang.Object { public void CreateNotificationChannel(NotificationChannel channel) => Device.Show("notification channel: " + channel.Id); }
 
-    public class Dialog : Java.Lang.Object
+    public class Dialog
     {
         internal string Message, Button;
         internal EventHandler<DialogClickEventArgs> Click;
@@ -375,7 +380,7 @@ namespace Android.App
 
     public class AlertDialog : Dialog
     {
-        public class Builder : Java.Lang.Object
+        public class Builder
         {
             readonly Context context;
             readonly AlertDialog dialog = new AlertDialog();
@@ -409,15 +414,15 @@ namespace Android.App
             return id;
         }
 
-        public Android.Net.Uri GetUriForDownloadedFile(long id) { lock (requests) return Android.Net.Uri.Parse("file://" + Device.Data(requests[(int)id - 1].Path)); }
+        public Uri GetUriForDownloadedFile(long id) { lock (requests) return Uri.Parse("file://" + Device.Data(requests[(int)id - 1].Path)); }
         public string GetMimeTypeForDownloadedFile(long id) { lock (requests) return requests[(int)id - 1].MimeType; }
 
-        public class Request : Java.Lang.Object
+        public class Request
         {
-            internal readonly Android.Net.Uri Uri;
+            internal readonly Uri Uri;
             internal readonly Dictionary<string, string> Headers = new Dictionary<string, string>();
             internal string MimeType, Title, Path;
-            public Request(Android.Net.Uri uri) { Uri = uri; }
+            public Request(Uri uri) { Uri = uri; }
             public void AllowScanningByMediaScanner() { }
             public void SetMimeType(string mimeType) => MimeType = mimeType;
             public void AddRequestHeader(string header, string value) => Headers[header] = value;
@@ -435,7 +440,7 @@ namespace Android.Webkit
     public enum ClientError { Connect = -6 }
     public interface IValueCallback { void OnReceiveValue(Java.Lang.Object value); }
 
-    public class WebSettings : Java.Lang.Object
+    public class WebSettings
     {
         public bool JavaScriptEnabled, JavaScriptCanOpenWindowsAutomatically, DomStorageEnabled, AllowContentAccess, AllowFileAccess;
         public CacheModes CacheMode;
@@ -448,7 +453,7 @@ namespace Android.Webkit
         public readonly string Url, UserAgent, ContentDisposition, Mimetype;
     }
 
-    public class WebViewClient : Java.Lang.Object
+    public class WebViewClient
     {
         public virtual bool ShouldOverrideUrlLoading(WebView view, string url) => false;
         public virtual void OnPageStarted(WebView view, string url, Bitmap favicon) { }
@@ -456,20 +461,20 @@ namespace Android.Webkit
         public virtual void OnReceivedError(WebView view, ClientError errorCode, string description, string failingUrl) { }
     }
 
-    public class WebChromeClient : Java.Lang.Object
+    public class WebChromeClient
     {
         public virtual bool OnShowFileChooser(WebView webView, IValueCallback filePathCallback, FileChooserParams fileChooserParams) => false;
         public virtual void OnShowCustomView(View view, ICustomViewCallback callback) { }
         public virtual void OnHideCustomView() { }
         public interface ICustomViewCallback { }
-        public abstract class FileChooserParams : Java.Lang.Object
+        public abstract class FileChooserParams
         {
             public abstract Intent CreateIntent();
-            public static Android.Net.Uri[] ParseResult(int resultCode, Intent data) => resultCode == (int)Result.Ok && data?.Data != null ? new[] { data.Data } : null;
+            public static Uri[] ParseResult(int resultCode, Intent data) => resultCode == (int)Result.Ok && data?.Data != null ? new[] { data.Data } : null;
         }
     }
 
-    public class CookieManager : Java.Lang.Object
+    public class CookieManager
     {
         public static CookieManager Instance { get; } = new CookieManager();
         internal readonly System.Net.CookieContainer Jar = new System.Net.CookieContainer();
@@ -483,7 +488,7 @@ namespace Android.Webkit
         public static string GuessFileName(string url, string contentDisposition, string mimeType) => System.Net.Http.Headers.ContentDispositionHeaderValue.TryParse(contentDisposition, out var d) && d.FileName != null ? d.FileName.Trim('"') : new System.Uri(url).Segments.Last();
     }
 
-    public class MimeTypeMap : Java.Lang.Object
+    public class MimeTypeMap
     {
         static readonly Dictionary<string, string> types = new Dictionary<string, string> { ["txt"] = "text/plain", ["html"] = "text/html", ["png"] = "image/png", ["jpg"] = "image/jpeg", ["pdf"] = "application/pdf" };
         public static MimeTypeMap Singleton { get; } = new MimeTypeMap();
@@ -538,6 +543,6 @@ namespace Android.Webkit
         }
 
         class FileInput : WebChromeClient.FileChooserParams { public override Intent CreateIntent() => new Intent(Intent.ActionGetContent) { Type = "*/*" }; }
-        class PageFiles : Java.Lang.Object, IValueCallback { public void OnReceiveValue(Java.Lang.Object value) => Device.Show("page got files: " + (value?.Items?.Length > 0 ? string.Join(" ", value.Items) : "none")); }
+        class PageFiles : IValueCallback { public void OnReceiveValue(Java.Lang.Object value) => Device.Show("page got files: " + (value?.Items?.Length > 0 ? string.Join(" ", value.Items) : "none")); }
     }
 }

@@ -16,157 +16,113 @@ using BrivaVel;
 using Google.Android.Material.FloatingActionButton;
 using Plugin.Fingerprint;
 using ZXing.QrCode;
+using Uri = Android.Net.Uri;
 
 namespace StandIn
 {
     public sealed class Phone : IDisposable
     {
-        private readonly Dictionary<string, Action<string[]>> commands;
-        private Portal portal;
-
-        public MainActivity App { get; private set; }
-
-        public string Url { get; private set; }
-
-        private WebView Web => App.FindViewById<WebView>(BrivaVel.Resource.Id.web_view);
+        readonly Dictionary<string, Action<string[]>> commands;
+        Portal portal;
+        public MainActivity App;
+        public string Url;
+        WebView Web => App.FindViewById<WebView>(BrivaVel.Resource.Id.web_view);
 
         public static void Main(string[] args)
         {
-            using (var phone = Start(args, Device.DataDir))
-            {
-                for (string line; (line = Console.ReadLine()) != null;)
-                {
-                    phone.Do(line);
-                }
-            }
+            using var phone = Start(args, Device.DataDir);
+            for (string line; (line = Console.ReadLine()) != null;) phone.Do(line);
         }
 
         public static Phone Start(string[] args, string dataDir)
         {
-            Device.DataDir = dataDir;
-            Device.Keyboard = false;
-            FingerprintSensor.Enrolled = true;
+            (Device.DataDir, Device.Keyboard, FingerprintSensor.Enrolled) = (dataDir, false, true);
+            var select = args.Contains("--select");
             var phone = new Phone { Url = args.FirstOrDefault(a => a != "--select") };
-            if (phone.Url == null)
-            {
-                phone.portal = new Portal(dataDir + "-portal");
-                phone.Url = phone.portal.Url;
-            }
-            Constants.AppUrls = Constants.AppUrls.Append(new Uri(phone.Url).Host).ToArray();
-            Constants.MainUrl = args.Contains("--select") ? null : phone.Url;
-            Constants.TenantSelectionUrl = args.Contains("--select") ? phone.Url : null;
+            phone.portal = phone.Url == null ? new Portal(dataDir + "-portal") : null;
+            phone.Url ??= phone.portal.Url;
+            Constants.AppUrls = Constants.AppUrls.Append(new System.Uri(phone.Url).Host).ToArray();
+            Constants.MainUrl = select ? null : phone.Url;
+            Constants.TenantSelectionUrl = select ? phone.Url : null;
             phone.Launch(null, null);
             return phone;
         }
 
-        private Phone()
+        Phone() => commands = new Dictionary<string, Action<string[]>>
         {
-            commands = new Dictionary<string, Action<string[]>>
-            {
-                ["open"] = a => App.NewIntent(Link(a[0])),
-                ["restart"] = a => { App.Pause(); App.Destroy(); Launch(Link(a.FirstOrDefault()), null); },
-                ["recreate"] = a => { App.Pause(); var state = App.Save(); App.Destroy(); Launch(App.Intent, state); },
-                ["share"] = a => App.NewIntent(Share(a.Select(File).ToArray())),
-                ["sharetext"] = a => App.NewIntent(new Intent(Intent.ActionSend) { Type = "text/plain", ClipData = new ClipData("text", null, new ClipData.Item(a[0])) }.PutExtra(Intent.ExtraText, string.Join(" ", a))),
-                ["tap"] = a => Web.Tap(a[0]),
-                ["js"] = a => Web.CallJs("JSCS", a[0], a[1..]),
-                ["upload"] = a => Web.Upload(),
-                ["pick"] = a => App.Answer(Result.Ok, a.Length > 1 ? new Intent { ClipData = Clip(a.Select(File).ToArray()) } : new Intent { Data = File(a[0]) }),
-                ["photo"] = a => Photo(),
-                ["cancel"] = a => App.Answer(Result.Canceled, null),
-                ["qr"] = a => Camera.See(Frame(string.Join(" ", a))),
-                ["video"] = a => Web.Fullscreen(true),
-                ["endvideo"] = a => Web.Fullscreen(false),
-                ["keyboard"] = a => { Device.Keyboard = a[0] == "open"; App.Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout(); },
-                ["back"] = a => App.OnKeyUp(Keycode.Back, new KeyEvent()),
-                ["longback"] = a => { App.OnKeyLongPress(Keycode.Back, new KeyEvent()); App.OnKeyUp(Keycode.Back, new KeyEvent { IsCanceled = true }); },
-                ["refresh"] = a => App.FindViewById<SwipeRefreshLayout>(BrivaVel.Resource.Id.mySwipeRefreshlayout).Pull(),
-                ["pause"] = a => App.Pause(),
-                ["resume"] = a => App.Resume(),
-                ["finger"] = a => { if (FingerprintSensor.Enrolled = a[0] != "none") FingerprintSensor.Answer(a[0] == "ok"); },
-                ["press"] = a => Dialog.Press(),
-                ["retry"] = a => App.FindViewById<FloatingActionButton>(BrivaVel.Resource.Id.fab).PerformClick(),
-                ["look"] = a => { Device.Show("screen: " + App.Screen); Look(App.Window.DecorView); Device.Show("page: " + Web?.Url); },
-            };
-        }
+            ["open"] = a => App.NewIntent(Link(a[0])),
+            ["restart"] = a => { App.Pause(); App.Destroy(); Launch(Link(a.FirstOrDefault()), null); },
+            ["recreate"] = a => { App.Pause(); var state = App.Save(); App.Destroy(); Launch(App.Intent, state); },
+            ["share"] = a => App.NewIntent(Share(a.Select(File).ToArray())),
+            ["sharetext"] = a => App.NewIntent(new Intent(Intent.ActionSend) { Type = "text/plain", ClipData = new ClipData("text", null, new ClipData.Item(a[0])) }.PutExtra(Intent.ExtraText, string.Join(" ", a))),
+            ["tap"] = a => Web.Tap(a[0]),
+            ["js"] = a => Web.CallJs("JSCS", a[0], a[1..]),
+            ["upload"] = a => Web.Upload(),
+            ["pick"] = a => App.Answer(Result.Ok, a.Length > 1 ? new Intent { ClipData = Clip(a.Select(File).ToArray()) } : new Intent { Data = File(a[0]) }),
+            ["photo"] = a => Photo(),
+            ["cancel"] = a => App.Answer(Result.Canceled, null),
+            ["qr"] = a => Camera.See(Frame(string.Join(" ", a))),
+            ["video"] = a => Web.Fullscreen(true),
+            ["endvideo"] = a => Web.Fullscreen(false),
+            ["keyboard"] = a => { Device.Keyboard = a[0] == "open"; App.Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout(); },
+            ["back"] = a => App.OnKeyUp(Keycode.Back, new KeyEvent()),
+            ["longback"] = a => { App.OnKeyLongPress(Keycode.Back, new KeyEvent()); App.OnKeyUp(Keycode.Back, new KeyEvent { IsCanceled = true }); },
+            ["refresh"] = a => App.FindViewById<SwipeRefreshLayout>(BrivaVel.Resource.Id.mySwipeRefreshlayout).Pull(),
+            ["pause"] = a => App.Pause(),
+            ["resume"] = a => App.Resume(),
+            ["finger"] = a => { if (FingerprintSensor.Enrolled = a[0] != "none") FingerprintSensor.Answer(a[0] == "ok"); },
+            ["press"] = a => Dialog.Press(),
+            ["retry"] = a => App.FindViewById<FloatingActionButton>(BrivaVel.Resource.Id.fab).PerformClick(),
+            ["look"] = a => { Device.Show("screen: " + App.Screen); Look(App.Window.DecorView); Device.Show("page: " + Web?.Url); },
+        };
 
         public void Do(string line)
         {
             var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0 || !commands.TryGetValue(words[0], out var command))
-            {
-                Device.Show("commands: " + string.Join(" ", commands.Keys));
-                return;
-            }
-            command(words[1..]);
+            if (words.Length > 0 && commands.TryGetValue(words[0], out var command)) command(words[1..]);
+            else Device.Show("commands: " + string.Join(" ", commands.Keys));
         }
 
-        private void Launch(Intent intent, Bundle state)
-        {
-            App = new MainActivity();
-            App.Create(intent ?? new Intent(), state);
-        }
-
-        private static Intent Link(string link) => link == null ? null : new Intent().PutExtra("rawopenurl", link);
-
-        private static Android.Net.Uri File(string path) => Android.Net.Uri.Parse("file://" + Path.GetFullPath(path));
-
-        private Intent Share(Android.Net.Uri[] files)
+        void Launch(Intent intent, Bundle state) { App = new MainActivity(); App.Create(intent ?? new Intent(), state); }
+        static Intent Link(string link) => link == null ? null : new Intent().PutExtra("rawopenurl", link);
+        static Uri File(string path) => Uri.Parse("file://" + Path.GetFullPath(path));
+        Intent Share(Uri[] files)
         {
             var share = new Intent(files.Length > 1 ? Intent.ActionSendMultiple : Intent.ActionSend) { Type = App.ContentResolver.GetType(files[0]), ClipData = Clip(files) };
             return files.Length > 1 ? share.PutExtra(Intent.ExtraStream, files) : share.PutExtra(Intent.ExtraStream, files[0]);
         }
-
-        private static ClipData Clip(Android.Net.Uri[] files)
+        static ClipData Clip(Uri[] files)
         {
             var clip = new ClipData("files", null, new ClipData.Item(files[0]));
-            foreach (var file in files.Skip(1))
-            {
-                clip.AddItem(new ClipData.Item(file));
-            }
+            foreach (var file in files.Skip(1)) clip.AddItem(new ClipData.Item(file));
             return clip;
         }
 
         // The camera app: writes a photo to the output that the chooser's camera intent names, then answers.
-        private void Photo()
+        void Photo()
         {
             var camera = (Intent)App.Pending.GetParcelableArrayExtra(Intent.ExtraInitialIntents)[0];
-            using (var photo = App.ContentResolver.OpenOutputStream((Android.Net.Uri)camera.GetParcelableExtra(MediaStore.ExtraOutput)))
-            {
-                photo.Write(new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
-            }
+            using (var photo = App.ContentResolver.OpenOutputStream((Uri)camera.GetParcelableExtra(MediaStore.ExtraOutput))) photo.Write(new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
             App.Answer(Result.Ok, null);
         }
 
         // What the camera sees: TEXT as a QR code in a grey NV21 preview frame.
-        private static byte[] Frame(string text)
+        static byte[] Frame(string text)
         {
             var size = new Camera.Parameters().PreviewSize;
             var code = new QRCodeWriter().encode(text, ZXing.BarcodeFormat.QR_CODE, size.Width, size.Height);
-            var frame = new byte[size.Width * size.Height * 3 / 2];
-            for (var i = 0; i < frame.Length; i++)
-            {
-                frame[i] = i >= size.Width * size.Height ? (byte)128 : code[i % size.Width, i / size.Width] ? (byte)0 : (byte)255;
-            }
+            var frame = Enumerable.Repeat((byte)128, size.Width * size.Height * 3 / 2).ToArray();
+            for (var i = 0; i < size.Width * size.Height; i++) frame[i] = code[i % size.Width, i / size.Width] ? (byte)0 : (byte)255;
             return frame;
         }
 
-        private static void Look(View view)
+        static void Look(View view)
         {
             var id = typeof(BrivaVel.Resource.Id).GetFields().FirstOrDefault(f => (int)f.GetValue(null) == view.Id);
-            if (id != null)
-            {
-                Device.Show($"view {id.Name}: {view.Visibility}");
-            }
-            for (var i = 0; view is ViewGroup group && i < group.ChildCount; i++)
-            {
-                Look(group.GetChildAt(i));
-            }
+            if (id != null) Device.Show($"view {id.Name}: {view.Visibility}");
+            for (var i = 0; view is ViewGroup group && i < group.ChildCount; i++) Look(group.GetChildAt(i));
         }
 
-        public void Dispose()
-        {
-            portal?.Dispose();
-        }
+        public void Dispose() => portal?.Dispose();
     }
 }

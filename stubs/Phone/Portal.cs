@@ -11,8 +11,9 @@ namespace StandIn
 {
     public sealed class Portal : IDisposable
     {
-        private readonly HttpListener listener = new HttpListener();
-        private readonly string folder;
+        readonly HttpListener listener = new HttpListener();
+        readonly string folder;
+        public readonly string Url;
 
         public Portal(string folder)
         {
@@ -23,36 +24,23 @@ namespace StandIn
             free.Stop();
             listener.Prefixes.Add(Url);
             listener.Start();
-            Task.Run(async () =>
-            {
-                while (listener.IsListening)
-                {
-                    var context = await listener.GetContextAsync();
-                    Handle(context.Request, context.Response);
-                }
-            });
+            Task.Run(async () => { while (true) Handle(await listener.GetContextAsync()); });
         }
 
-        public string Url { get; }
-
-        private void Handle(HttpListenerRequest request, HttpListenerResponse response)
+        void Handle(HttpListenerContext context)
         {
+            var (request, response) = (context.Request, context.Response);
             Console.WriteLine($"portal: {request.HttpMethod} {request.Url.PathAndQuery}");
             var part = request.Url.AbsolutePath.Split('/');
             var session = request.Cookies["session"] != null;
             var body = Array.Empty<byte>();
             if (part[1] == "api" && part.Length == 6 && request.HttpMethod == "POST")
             {
-                var name = string.IsNullOrEmpty(request.QueryString["filename"]) ? $"{part[3]}-{part[4]}.txt" : Path.GetFileName(request.QueryString["filename"]);
+                var name = Path.GetFileName(request.QueryString["filename"]);
+                name = string.IsNullOrEmpty(name) ? $"{part[3]}-{part[4]}.txt" : name;
                 response.StatusCode = session ? 200 : 401;
-                using (var file = session ? File.Create(Path.Combine(folder, name)) : Stream.Null)
-                {
-                    request.InputStream.CopyTo(file);
-                }
-                if (session)
-                {
-                    Console.WriteLine($"portal: received {name} ({request.ContentLength64} bytes, {request.ContentType}) item {part[4]} of {part[5]}");
-                }
+                using (var file = session ? File.Create(Path.Combine(folder, name)) : Stream.Null) request.InputStream.CopyTo(file);
+                if (session) Console.WriteLine($"portal: received {name} ({request.ContentLength64} bytes, {request.ContentType}) item {part[4]} of {part[5]}");
             }
             else if (part[1] == "files")
             {
@@ -67,10 +55,7 @@ namespace StandIn
             }
             else
             {
-                if (!session)
-                {
-                    response.AddHeader("Set-Cookie", $"session={Guid.NewGuid():N}; Path=/");
-                }
+                if (!session) response.AddHeader("Set-Cookie", $"session={Guid.NewGuid():N}; Path=/");
                 response.ContentType = "text/html";
                 body = Encoding.UTF8.GetBytes($"<html><body>{WebUtility.HtmlEncode(request.Url.AbsolutePath)}</body></html>");
             }
@@ -78,9 +63,6 @@ namespace StandIn
             response.Close();
         }
 
-        public void Dispose()
-        {
-            listener.Close();
-        }
+        public void Dispose() => listener.Close();
     }
 }

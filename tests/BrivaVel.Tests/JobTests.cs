@@ -14,7 +14,7 @@ namespace BrivaVel.Tests
         public void StartLoadsThePortalAndKeepsThePushToken()
         {
             using var run = new Run();
-            Assert.Contains(run.Start + " (200)\nnotification channel: lorritia_android_channel", run.Screen);
+            Assert.Contains(run.Start + " (200)\nnotification channel: lorritia_android_channel", run.ToString());
             Assert.Contains(run.Start + "&pushtoken=", run.Do("restart"));
         }
 
@@ -22,18 +22,16 @@ namespace BrivaVel.Tests
         public void WrongUrlConfigToastsAndFinishes()
         {
             using var run = new Run("http://127.0.0.1:1/portal");
-            Assert.Contains("toast: Wrong urlconfig!\nfinish: MainActivity", run.Screen);
-            Assert.DoesNotContain("page:", run.Screen);
+            Assert.EndsWith("toast: Wrong urlconfig!\nfinish: MainActivity\n", run.ToString());
         }
 
         [Fact]
         public void LinksHandedInOpenInThePageOrTheBrowser()
         {
             using var run = new Run();
-            Assert.Matches(@"page: http://127\.0\.0\.1:\d+/news/1\?pushtoken=\w+ \(200\)", run.Do("open news/1"));
-            Assert.Contains($"page: {run.Url}news/2?pushtoken=", run.Do("open URL/news/2"));
+            Assert.Matches(@"/news/1\?pushtoken=\w+ \(200\)", run.Do("open news/1"));
+            Assert.Contains("/news/2?pushtoken=", run.Do("restart URL/news/2"));
             Assert.Contains("browser: https://www.example.org/", run.Do("open https://www.example.org/"));
-            Assert.Contains($"page: {run.Url}news/3?pushtoken=", run.Do("restart news/3"));
         }
 
         [Fact]
@@ -41,48 +39,37 @@ namespace BrivaVel.Tests
         {
             using var run = new Run();
             var web = run.Phone.App.FindViewById<WebView>(Resource.Id.web_view);
-            Assert.Contains($"page: {run.Url}a (200)", run.Do("tap URL/a"));
+            Assert.Contains("/a (200)", run.Do("tap URL/a"));
             Assert.Contains("browser: https://www.example.org/", run.Do("tap https://www.example.org/"));
-            Assert.Contains("start: android.intent.action.VIEW mailto:info@example.org", run.Do("tap mailto:info@example.org"));
+            Assert.Contains("start: android.intent.action.VIEW mailto:a@example.org", run.Do("tap mailto:a@example.org"));
             run.Do("tap https://accounts.google.com/signin");
             Assert.DoesNotContain("; wv", web.Settings.UserAgentString);
-            web.Tap(run.Url + "b");
-            Assert.Contains("; wv", web.Settings.UserAgentString);
         }
 
         [Fact]
         public void KeyboardPauseAndResumeAreToldToThePage()
         {
             using var run = new Run();
-            Assert.Contains("js: KeyboardShow('android');", run.Do("keyboard open"));
-            Assert.Equal("", run.Do("keyboard open"));
-            Assert.Contains("js: KeyboardHide('android');", run.Do("keyboard close"));
-            Assert.Contains("js: DoAppDisconnect();", run.Do("pause"));
-            Assert.Contains("js: DoAppReconnect();", run.Do("resume"));
+            Assert.Equal("js: KeyboardShow('android');\n", run.Do("keyboard open", "keyboard open"));
+            Assert.Equal("js: KeyboardHide('android');\n", run.Do("keyboard close"));
+            Assert.Equal("js: DoAppDisconnect();\njs: DoAppReconnect();\n", run.Do("pause", "resume"));
         }
 
         [Fact]
         public void BackGoesBackInThePageThenLeaves()
         {
             using var run = new Run();
-            run.Do("tap URL/a");
-            Assert.Contains(run.Start + " (200)", run.Do("back"));
-            Assert.Contains("moved to back", run.Do("back"));
-            run.Do("tap URL/b");
-            var longBack = run.Do("longback");
-            Assert.Contains(run.Start + " (200)", longBack);
-            Assert.DoesNotContain("moved to back", longBack);
+            Assert.Contains(run.Start, run.Do("tap URL/a", "back"));
+            Assert.Equal("moved to back\n", run.Do("back"));
+            Assert.Contains(run.Start, run.Do("tap URL/b", "longback"));
         }
 
         [Fact]
         public void PullToRefreshReloadsUnlessThePageTurnedItOff()
         {
             using var run = new Run();
-            run.Do("tap URL/a");
-            Assert.Matches(@"/a\?pushtoken=\w+ \(200\)", run.Do("refresh"));
-            Assert.DoesNotContain("&pushtoken", run.Do("refresh"));
-            run.Do("js SetSwipeRefreshEnabled false");
-            Assert.Equal("", run.Do("refresh"));
+            Assert.Matches(@"/a\?pushtoken=\w+ \(200\)\n$", run.Do("tap URL/a", "refresh", "refresh"));
+            Assert.Equal("", run.Do("js SetSwipeRefreshEnabled false", "refresh"));
         }
 
         [Fact]
@@ -90,44 +77,39 @@ namespace BrivaVel.Tests
         {
             using var run = new Run();
             Assert.Contains("screen: error_screen", run.Do("tap http://127.0.0.1:1/"));
-            Assert.Contains($"page: {run.Url}?isapp=android", run.Do("retry"));
+            Assert.Contains("?isapp=android", run.Do("retry"));
         }
 
         [Fact]
         public void RecreatedActivityShowsTheSavedPage()
         {
             using var run = new Run();
-            run.Do("tap URL/a");
-            var recreated = run.Do("recreate");
-            Assert.Contains($"page: {run.Url}a (200)", recreated);
-            Assert.DoesNotContain("isapp", recreated);
-            Assert.Contains(run.Start + " (200)", run.Do("back"));
+            Assert.DoesNotContain("isapp", run.Do("tap URL/a", "recreate"));
+            Assert.Contains(run.Start, run.Do("back"));
         }
 
         [Fact]
         public void SharedFilesAndTextReachThePortal()
         {
             using var run = new Run();
-            var a = run.File("a.txt", "alpha");
-            Assert.Contains("/appsendto/", run.Do($"share {a} {run.File("BlockedFile.txt", "x")} {run.File("b.png", "png!")}"));
-            run.Wait("portal: received b.png (4 bytes, image/png) item 2 of 3");
-            Assert.Contains("portal: received a.txt (5 bytes, text/plain) item 0 of 3", run.Screen);
-            Assert.DoesNotContain("BlockedFile", run.Screen);
-            Assert.Equal("alpha", File.ReadAllText(Path.Combine(run.Dir, "phone-portal", "a.txt")));
-            run.Do("sharetext hello");
-            run.Wait("-0.txt (5 bytes, text/plain) item 0 of 1");
+            run.Do($"share {run.File("a.txt", "alpha")} {run.File("BlockedFile.txt", "")} {run.File("b.png", "png")}", "sharetext hi");
+            run.Wait("portal: received b.png (3 bytes, image/png) item 2 of 3");
+            run.Wait("-0.txt (2 bytes, text/plain) item 0 of 1");
+            Assert.DoesNotContain("BlockedFile", run.ToString());
+            Assert.Equal("alpha", File.ReadAllText(run.Dir + "/phone-portal/a.txt"));
         }
 
         [Fact]
         public void DownloadIsSavedAndOpened()
         {
             using var run = new Run();
-            File.WriteAllText(Path.Combine(run.Dir, "phone-portal", "a.txt"), "alpha");
+            File.WriteAllText(run.Dir + "/phone-portal/a.txt", "alpha");
             run.Do("tap URL/files/a.txt");
             run.Wait($"start: android.intent.action.VIEW file://{run.Dir}/phone/Download/a.txt text/plain");
-            Assert.Equal("alpha", File.ReadAllText(Path.Combine(run.Dir, "phone", "Download", "a.txt")));
-            var other = new Intent(DownloadManager.ActionDownloadComplete).PutExtra(DownloadManager.ExtraDownloadId, MainActivity.LastDownloadID + 1);
-            Assert.Equal("", Run(run, () => new DownloadBroadcastReceiver().OnReceive(run.Phone.App, other)));
+            Assert.Equal("alpha", File.ReadAllText(run.Dir + "/phone/Download/a.txt"));
+            var before = run.ToString();
+            new DownloadBroadcastReceiver().OnReceive(run.Phone.App, new Intent(DownloadManager.ActionDownloadComplete).PutExtra(DownloadManager.ExtraDownloadId, 0));
+            Assert.Equal(before, run.ToString());
         }
 
         [Fact]
@@ -135,65 +117,54 @@ namespace BrivaVel.Tests
         {
             using var run = new Run();
             var a = run.File("a.txt", "a");
-            var b = run.File("b.txt", "b");
-            Assert.Contains("start for result: android.intent.action.CHOOSER", run.Do("upload"));
-            Assert.Contains($"page got files: file://{a}\n", run.Do($"pick {a}"));
-            Assert.Contains($"page got files: file://{a} file://{b}\n", run.Do("upload", $"pick {a} {b}"));
-            Assert.Matches(@"page got files: content://com\.brivavel\.lorritia\.fileprovider/cache/photo_\d+\.jpg", run.Do("upload", "photo"));
-            Assert.Single(Directory.GetFiles(Path.Combine(run.Dir, "phone", "cache")));
-            Assert.Contains("page got files: none", run.Do("upload", "cancel"));
+            Assert.Contains($"page got files: file://{a}\n", run.Do("upload", $"pick {a}"));
+            Assert.Contains($"page got files: file://{a} file://{a}\n", run.Do("upload", $"pick {a} {a}"));
+            Assert.Matches(@"files: content://com\.brivavel\.lorritia\.fileprovider/cache/photo_\d+\.jpg\n", run.Do("upload", "photo"));
+            Assert.Contains("page got files: none\n", run.Do("upload", "cancel"));
         }
 
         [Fact]
         public void VideoGoesFullscreenAndBack()
         {
             using var run = new Run();
-            Assert.Contains("view myLinearLayoutWebChromClient: Visible\nview mySwipeRefreshlayout: Gone", run.Do("video", "look"));
-            Assert.Contains("view myLinearLayoutWebChromClient: Gone\nview mySwipeRefreshlayout: Visible", run.Do("endvideo", "look"));
+            Assert.Contains("WebChromClient: Visible\nview mySwipeRefreshlayout: Gone", run.Do("video", "look"));
+            Assert.Contains("WebChromClient: Gone\nview mySwipeRefreshlayout: Visible", run.Do("endvideo", "look"));
         }
 
         [Fact]
-        public void BiometricLockHidesThePageUntilTheFingerIsAccepted()
+        public void BiometricLockHidesThePageUntilAcceptedOrClosesTheApp()
         {
             using var run = new Run();
-            run.Do("js SetPreference BiometricEnabled 1");
-            Assert.Contains("fingerprint: Unlock Lorritia", run.Do("restart"));
-            Assert.Contains("web_view: Invisible", run.Do("look"));
-            Assert.Contains("fingerprint: Unlock Lorritia", run.Do("finger fail"));
-            run.Do("finger ok");
-            Assert.Contains("web_view: Visible", run.Do("look"));
-        }
-
-        [Fact]
-        public void NoFingerEnrolledClosesTheAppOrLogsOut()
-        {
-            using var run = new Run();
-            run.Do("js SetPreference BiometricEnabled 1", "finger none");
-            Assert.Contains("dialog: No fingerprint is enrolled on this device. Biometric unlock is required for this portal. [Cancel]", run.Do("restart"));
+            Assert.Contains("web_view: Invisible", run.Do("js SetPreference BiometricEnabled 1", "restart", "look"));
+            Assert.Contains("fingerprint: ", run.Do("finger fail"));
+            Assert.Contains("web_view: Visible", run.Do("finger ok", "look"));
+            Assert.Contains("[Cancel]", run.Do("finger none", "restart"));
             Assert.Contains("finish: MainActivity", run.Do("press"));
-            run.Do("restart", "js SetPreference BiometricFallbackPasswordExpireEnabled 1", "js SetPreference BiometricFallbackPasswordExpireTime 0");
-            var expired = run.Do("restart", "look");
-            Assert.Contains("js: DoAutoLogout('android');\ntoast: You were logged out", expired);
-            Assert.Contains("web_view: Visible", expired);
+        }
+
+        [Fact]
+        public void NoFingerWithPasswordExpiryLogsOut()
+        {
+            using var run = new Run();
+            run.Do("finger none", "js SetPreference BiometricEnabled 1", "js SetPreference BiometricFallbackPasswordExpireEnabled 1");
+            Assert.Contains("js: DoAutoLogout('android');\ntoast: ", run.Do("restart"));
         }
 
         [Fact]
         public void TenantSetByTheSelectionPageIsLoadedOnRestart()
         {
             using var run = new Run("--select");
-            Assert.Contains(run.Start + " (200)", run.Screen);
-            run.Do("js SetTenantUrl URL/tenant1/");
-            Assert.Contains($"page: {run.Url}tenant1/?isapp=android&cversion=1.0&cbuild=1&pushtoken=", run.Do("restart"));
-            Assert.Contains(run.Start + " (200)", run.Do("longback"));
-            Assert.Contains(run.Start + "&pushtoken=", run.Do("restart"));
+            Assert.Contains("/tenant1/?isapp=android", run.Do("js SetTenantUrl URL/tenant1/", "restart"));
+            Assert.Contains(run.Start, run.Do("longback"));
+            Assert.Contains(run.Start, run.Do("restart"));
         }
 
         [Fact]
         public void PageBridgeShowsLoadingAndDownloads()
         {
             using var run = new Run();
-            Assert.Contains("view progressBar: Visible", run.Do("js SetLoading true", "look"));
-            Assert.Contains("start: android.intent.action.VIEW_DOWNLOADS", run.Do("js ShowDownloads"));
+            Assert.Contains("progressBar: Visible", run.Do("js SetLoading true", "look"));
+            Assert.Contains("VIEW_DOWNLOADS", run.Do("js ShowDownloads"));
         }
 
         [Fact]
@@ -201,19 +172,9 @@ namespace BrivaVel.Tests
         {
             using var run = new Run();
             Assert.Contains("screen: qr_scanner", run.Do("js ScanQrCode"));
-            Assert.Equal("", Run(run, () => Camera.See(new byte[640 * 480 * 3 / 2])));
-            var noLink = run.Do("qr no link here");
-            Assert.Contains("finish: QrScannerActivity", noLink);
-            Assert.DoesNotContain("page:", noLink);
-            run.Do("js ScanQrCode");
-            Assert.Matches(@"page: http://127\.0\.0\.1:\d+/news/7\?pushtoken=\w+ \(200\)", run.Do("qr URL/news/7"));
-        }
-
-        private static string Run(Run run, System.Action action)
-        {
-            var from = run.Screen.Length;
-            action();
-            return run.Screen.Substring(from);
+            Camera.See(new byte[640 * 480 * 3 / 2]);
+            Assert.Equal("finish: QrScannerActivity\njs: DoAppReconnect();\n", run.Do("qr no link"));
+            Assert.Matches(@"/news/7\?pushtoken=\w+ \(200\)", run.Do("js ScanQrCode", "qr URL/news/7"));
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -8,29 +9,20 @@ using Xunit;
 
 namespace BrivaVel.Tests
 {
-    // The phone with its portal in a fresh data folder; reads what the screen and the portal print.
+    // The phone and its portal in a fresh data folder; ToString is what the screen and the portal printed.
     public sealed class Run : TextWriter
     {
         private readonly StringBuilder screen = new StringBuilder();
+        public readonly string Dir = Directory.CreateTempSubdirectory().FullName;
+        public readonly Phone Phone;
 
         public Run(params string[] args)
         {
-            System.Console.SetOut(this);
-            Phone = Phone.Start(args, Path.Combine(Dir, "phone"));
+            Console.SetOut(this);
+            Phone = Phone.Start(args, Dir + "/phone");
         }
 
-        public string Dir { get; } = Directory.CreateTempSubdirectory().FullName;
-
-        public Phone Phone { get; }
-
-        public string Url => Phone.Url;
-
-        public string Start => $"page: {Url}?isapp=android&cversion=1.0&cbuild=1";
-
-        public string Screen
-        {
-            get { lock (screen) return screen.ToString(); }
-        }
+        public string Start => $"page: {Phone.Url}?isapp=android&cversion=1.0&cbuild=1";
 
         public override Encoding Encoding => Encoding.UTF8;
 
@@ -39,36 +31,37 @@ namespace BrivaVel.Tests
             lock (screen) screen.Append(value);
         }
 
-        // Does the commands ("URL/" stands for the portal) and returns what they printed.
+        public override string ToString()
+        {
+            lock (screen) return screen.ToString();
+        }
+
+        // Does the commands, "URL/" standing for the portal, and returns what they printed.
         public string Do(params string[] lines)
         {
-            var from = Screen.Length;
+            var from = ToString().Length;
             foreach (var line in lines)
             {
-                Phone.Do(line.Replace("URL/", Url));
+                Phone.Do(line.Replace("URL/", Phone.Url));
             }
-            return Screen.Substring(from);
+            return ToString().Substring(from);
         }
 
         public void Wait(string text)
         {
-            for (var i = 0; i < 100 && !Screen.Contains(text); i++)
+            for (var i = 0; i < 100 && !ToString().Contains(text); i++)
             {
                 Thread.Sleep(100);
             }
-            Assert.Contains(text, Screen);
+            Assert.Contains(text, ToString());
         }
 
         public string File(string name, string text)
         {
-            var path = Path.Combine(Dir, name);
-            System.IO.File.WriteAllText(path, text);
-            return path;
+            System.IO.File.WriteAllText(Dir + "/" + name, text);
+            return Dir + "/" + name;
         }
 
-        protected override void Dispose(bool disposing)
-        {
-            Phone.Dispose();
-        }
+        protected override void Dispose(bool disposing) => Phone.Dispose();
     }
 }
