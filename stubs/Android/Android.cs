@@ -17,12 +17,15 @@ using Uri = Android.Net.Uri;
 
 namespace Android
 {
-    // Stand-in only: the phone's screen, a line a visible effect, and its storage.
+    // Stand-in only: the phone's screen, a line a visible effect, its storage, and the main thread's queue.
     public static class Device
     {
         public static string DataDir = System.IO.Path.GetTempPath() + "brivavel-phone";
         public static bool Keyboard;
+        static readonly Queue<Action> looper = new Queue<Action>();
         public static void Show(string line) { lock (A) Console.WriteLine(line); }
+        internal static void Post(Action action) => looper.Enqueue(action);
+        public static void RunPosted() { while (looper.TryDequeue(out var action)) action(); }
         internal static readonly XNamespace A = "http://schemas.android.com/apk/res/android";
         internal static string App(string path) => AppContext.BaseDirectory + path;
         internal static XElement Manifest => XElement.Load(App("Properties/AndroidManifest.xml"));
@@ -510,11 +513,11 @@ namespace Android.Webkit
         public void SetWebChromeClient(WebChromeClient c) => chrome = c;
         public void AddJavascriptInterface(Java.Lang.Object obj, string interfaceName) => bridges[interfaceName] = obj;
         public void EvaluateJavascript(string script, IValueCallback resultCallback) => Device.Show("js: " + script);
-        public void LoadUrl(string url) => Open(url, true);
+        public void LoadUrl(string url) => Device.Post(() => Open(url, true));
         public bool CanGoBack() => at > 0;
-        public void GoBack() => Open(history[--at], false);
+        public void GoBack() => Device.Post(() => Open(history[--at], false));
         public void SaveState(Bundle outState) => outState.Map["webview"] = (history.ToList(), at);
-        public void RestoreState(Bundle inState) { (var h, at) = ((List<string>, int))inState.Map["webview"]; history.AddRange(h); Open(history[at], false); }
+        public void RestoreState(Bundle inState) { (var h, at) = ((List<string>, int))inState.Map["webview"]; history.AddRange(h); Device.Post(() => Open(history[at], false)); }
 
         // Stand-in only: what the page and its user do.
         public void Tap(string url) { if (!client.ShouldOverrideUrlLoading(this, url)) LoadUrl(url); }

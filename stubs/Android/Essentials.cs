@@ -15,7 +15,7 @@ namespace Xamarin.Essentials
     public static class SecureStorage
     {
         public static Task<string> GetAsync(string key) => Task.FromResult(File.Exists(Device.Data("secure/" + key)) ? File.ReadAllText(Device.Data("secure/" + key)) : null);
-        public static Task SetAsync(string key, string value) => File.WriteAllTextAsync(Device.Data("secure/" + key), value);
+        public static Task SetAsync(string key, string value) { File.WriteAllText(Device.Data("secure/" + key), value); return Task.CompletedTask; }
         public static bool Remove(string key) { var found = File.Exists(Device.Data("secure/" + key)); File.Delete(Device.Data("secure/" + key)); return found; }
     }
 

@@ -45,6 +45,7 @@ namespace StandIn
             Constants.MainUrl = select ? null : phone.Url;
             Constants.TenantSelectionUrl = select ? phone.Url : null;
             phone.Launch(null, null);
+            Device.RunPosted();
             return phone;
         }
 
@@ -81,6 +82,7 @@ namespace StandIn
             var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (words.Length > 0 && commands.TryGetValue(words[0], out var command)) command(words[1..]);
             else Device.Show("commands: " + string.Join(" ", commands.Keys));
+            Device.RunPosted();
         }
 
         void Launch(Intent intent, Bundle state) { App = new MainActivity(); App.Create(intent ?? new Intent(), state); }

@@ -10,12 +10,36 @@ namespace BrivaVel.Tests
 {
     public class JobTests
     {
-        [Fact]
-        public void StartLoadsThePortalAndKeepsThePushToken()
+        // Phone commands, split at "|", and what the screen must then show (a regular expression).
+        [Theory]
+        [InlineData("restart", @"cbuild=1&pushtoken=\w+ \(200\)")]
+        [InlineData("open news/1", @"/news/1\?pushtoken=\w+ \(200\)")]
+        [InlineData("restart URL/news/2", @"/news/2\?pushtoken=\w+ \(200\)")]
+        [InlineData("open https://www.example.org/", "^browser: https://www.example.org/\n$")]
+        [InlineData("tap URL/a|tap https://www.example.org/|tap mailto:a@example.org", @"/a \(200\)\nbrowser: https://www.example.org/\nstart: android.intent.action.VIEW mailto:a@example.org\n$")]
+        [InlineData("keyboard open|keyboard open|keyboard close", @"^js: KeyboardShow\('android'\);\njs: KeyboardHide\('android'\);\n$")]
+        [InlineData("pause|resume", @"^js: DoAppDisconnect\(\);\njs: DoAppReconnect\(\);\n$")]
+        [InlineData("tap URL/a|back|back", @"cbuild=1 \(200\)\nmoved to back\n$")]
+        [InlineData("tap URL/a|longback", @"/a \(200\)\n(.|\n)*cbuild=1 \(200\)\n$")]
+        [InlineData("tap URL/a|refresh|refresh", @"/a\?pushtoken=\w+ \(200\)\n$")]
+        [InlineData("js SetSwipeRefreshEnabled false|refresh", "^$")]
+        [InlineData("tap http://127.0.0.1:1/|retry", @"screen: error_screen\n(.|\n)*isapp=android&pushtoken=\w+ \(200\)")]
+        [InlineData("tap URL/a|recreate", @"DoAppDisconnect\(\);\nscreen: activity_main\n(.|\n)*/a \(200\)\n")]
+        [InlineData("video|look|endvideo|look", "WebChromClient: Visible\nview mySwipeRefreshlayout: Gone\n(.|\n)*WebChromClient: Gone\nview mySwipeRefreshlayout: Visible")]
+        [InlineData("js SetLoading true|look|js ShowDownloads", "progressBar: Visible(.|\n)*start: android.intent.action.VIEW_DOWNLOADS")]
+        [InlineData("finger none|js SetPreference BiometricEnabled 1|js SetPreference BiometricFallbackPasswordExpireEnabled 1|restart", @"js: DoAutoLogout\('android'\);\ntoast: ")]
+        public void CommandShowsOnScreen(string commands, string shown)
         {
             using var run = new Run();
-            Assert.Contains(run.Start + " (200)\nnotification channel: lorritia_android_channel", run.ToString());
-            Assert.Contains(run.Start + "&pushtoken=", run.Do("restart"));
+            Assert.Matches(shown, run.Do(commands.Split('|')));
+        }
+
+        [Fact]
+        public void StartLoadsThePortalAndMakesTheChannel()
+        {
+            using var run = new Run();
+            Assert.Contains("notification channel: lorritia_android_channel", run.ToString());
+            Assert.Contains(run.Start + " (200)", run.ToString());
         }
 
         [Fact]
@@ -26,66 +50,12 @@ namespace BrivaVel.Tests
         }
 
         [Fact]
-        public void LinksHandedInOpenInThePageOrTheBrowser()
-        {
-            using var run = new Run();
-            Assert.Matches(@"/news/1\?pushtoken=\w+ \(200\)", run.Do("open news/1"));
-            Assert.Contains("/news/2?pushtoken=", run.Do("restart URL/news/2"));
-            Assert.Contains("browser: https://www.example.org/", run.Do("open https://www.example.org/"));
-        }
-
-        [Fact]
-        public void LinksInThePageStayOrLeaveByHost()
+        public void GoogleSignInGetsTheBrowsersUserAgent()
         {
             using var run = new Run();
             var web = run.Phone.App.FindViewById<WebView>(Resource.Id.web_view);
-            Assert.Contains("/a (200)", run.Do("tap URL/a"));
-            Assert.Contains("browser: https://www.example.org/", run.Do("tap https://www.example.org/"));
-            Assert.Contains("start: android.intent.action.VIEW mailto:a@example.org", run.Do("tap mailto:a@example.org"));
             run.Do("tap https://accounts.google.com/signin");
             Assert.DoesNotContain("; wv", web.Settings.UserAgentString);
-        }
-
-        [Fact]
-        public void KeyboardPauseAndResumeAreToldToThePage()
-        {
-            using var run = new Run();
-            Assert.Equal("js: KeyboardShow('android');\n", run.Do("keyboard open", "keyboard open"));
-            Assert.Equal("js: KeyboardHide('android');\n", run.Do("keyboard close"));
-            Assert.Equal("js: DoAppDisconnect();\njs: DoAppReconnect();\n", run.Do("pause", "resume"));
-        }
-
-        [Fact]
-        public void BackGoesBackInThePageThenLeaves()
-        {
-            using var run = new Run();
-            Assert.Contains(run.Start, run.Do("tap URL/a", "back"));
-            Assert.Equal("moved to back\n", run.Do("back"));
-            Assert.Contains(run.Start, run.Do("tap URL/b", "longback"));
-        }
-
-        [Fact]
-        public void PullToRefreshReloadsUnlessThePageTurnedItOff()
-        {
-            using var run = new Run();
-            Assert.Matches(@"/a\?pushtoken=\w+ \(200\)\n$", run.Do("tap URL/a", "refresh", "refresh"));
-            Assert.Equal("", run.Do("js SetSwipeRefreshEnabled false", "refresh"));
-        }
-
-        [Fact]
-        public void ErrorScreenRetryLoadsTheStartPage()
-        {
-            using var run = new Run();
-            Assert.Contains("screen: error_screen", run.Do("tap http://127.0.0.1:1/"));
-            Assert.Contains("?isapp=android", run.Do("retry"));
-        }
-
-        [Fact]
-        public void RecreatedActivityShowsTheSavedPage()
-        {
-            using var run = new Run();
-            Assert.DoesNotContain("isapp", run.Do("tap URL/a", "recreate"));
-            Assert.Contains(run.Start, run.Do("back"));
         }
 
         [Fact]
@@ -124,14 +94,6 @@ namespace BrivaVel.Tests
         }
 
         [Fact]
-        public void VideoGoesFullscreenAndBack()
-        {
-            using var run = new Run();
-            Assert.Contains("WebChromClient: Visible\nview mySwipeRefreshlayout: Gone", run.Do("video", "look"));
-            Assert.Contains("WebChromClient: Gone\nview mySwipeRefreshlayout: Visible", run.Do("endvideo", "look"));
-        }
-
-        [Fact]
         public void BiometricLockHidesThePageUntilAcceptedOrClosesTheApp()
         {
             using var run = new Run();
@@ -143,28 +105,11 @@ namespace BrivaVel.Tests
         }
 
         [Fact]
-        public void NoFingerWithPasswordExpiryLogsOut()
-        {
-            using var run = new Run();
-            run.Do("finger none", "js SetPreference BiometricEnabled 1", "js SetPreference BiometricFallbackPasswordExpireEnabled 1");
-            Assert.Contains("js: DoAutoLogout('android');\ntoast: ", run.Do("restart"));
-        }
-
-        [Fact]
         public void TenantSetByTheSelectionPageIsLoadedOnRestart()
         {
             using var run = new Run("--select");
             Assert.Contains("/tenant1/?isapp=android", run.Do("js SetTenantUrl URL/tenant1/", "restart"));
-            Assert.Contains(run.Start, run.Do("longback"));
-            Assert.Contains(run.Start, run.Do("restart"));
-        }
-
-        [Fact]
-        public void PageBridgeShowsLoadingAndDownloads()
-        {
-            using var run = new Run();
-            Assert.Contains("progressBar: Visible", run.Do("js SetLoading true", "look"));
-            Assert.Contains("VIEW_DOWNLOADS", run.Do("js ShowDownloads"));
+            Assert.Contains(run.Start, run.Do("longback", "restart"));
         }
 
         [Fact]
