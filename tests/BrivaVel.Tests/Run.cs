@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BrivaVel.Tests
 {
-    // The phone and its portal in a fresh data folder; ToString is what the screen and the portal printed.
+    // The phone and its portal in a fresh data folder holding a.txt and b.png, the portal holding a.txt too; ToString is what they printed.
     public sealed class Run : TextWriter
     {
         private readonly StringBuilder screen = new StringBuilder();
@@ -18,11 +18,13 @@ namespace BrivaVel.Tests
 
         public Run(params string[] args)
         {
+            Directory.CreateDirectory(Dir + "/phone-portal");
+            File.WriteAllText(Dir + "/phone-portal/a.txt", "alpha");
+            File.Copy(Dir + "/phone-portal/a.txt", Dir + "/a.txt");
+            File.WriteAllText(Dir + "/b.png", "png");
             Console.SetOut(this);
             Phone = Phone.Start(args, Dir + "/phone");
         }
-
-        public string Start => $"page: {Phone.Url}?isapp=android&cversion=1.0&cbuild=1";
 
         public override Encoding Encoding => Encoding.UTF8;
 
@@ -36,30 +38,33 @@ namespace BrivaVel.Tests
             lock (screen) return screen.ToString();
         }
 
-        // Does the commands, "URL/" standing for the portal, and returns what they printed.
-        public string Do(params string[] lines)
+        // Does the commands (URL/: the portal, DIR/: the folder) and waits until what they print holds the parts in that order; "$" last: nothing more.
+        public void Do(string parts, params string[] lines)
         {
             var from = ToString().Length;
             foreach (var line in lines)
             {
-                Phone.Do(line.Replace("URL/", Phone.Url));
+                Phone.Do(line.Replace("URL/", Phone.Url).Replace("DIR/", Dir + "/"));
             }
-            return ToString().Substring(from);
-        }
-
-        public void Wait(string text)
-        {
-            for (var i = 0; i < 100 && !ToString().Contains(text); i++)
+            for (var i = 0; i < 50 && !Holds(ToString().Substring(from), parts); i++)
             {
                 Thread.Sleep(100);
             }
-            Assert.Contains(text, ToString());
+            Assert.True(Holds(ToString().Substring(from), parts), ToString().Substring(from));
         }
 
-        public string File(string name, string text)
+        private static bool Holds(string shown, string parts)
         {
-            System.IO.File.WriteAllText(Dir + "/" + name, text);
-            return Dir + "/" + name;
+            var at = 0;
+            foreach (var part in parts.Split('|'))
+            {
+                if (part == "$" || (at = shown.IndexOf(part, at)) < 0)
+                {
+                    return at == shown.Length;
+                }
+                at += part.Length;
+            }
+            return true;
         }
 
         protected override void Dispose(bool disposing) => Phone.Dispose();
