@@ -22,7 +22,7 @@ namespace Android
     {
         public static string DataDir = System.IO.Path.GetTempPath() + "brivavel-phone";
         public static bool Keyboard;
-        static readonly Queue<Action> looper = new Queue<Action>();
+        static readonly Queue<Action> looper = new();
         public static void Show(string line) { lock (A) Console.WriteLine(line); }
         internal static void Post(Action action) => looper.Enqueue(action);
         public static void RunPosted() { while (looper.TryDequeue(out var action)) action(); }
@@ -49,22 +49,20 @@ namespace Java.Lang
         public static Object FromArray<T>(T[] array) => new Object { Items = array.Cast<object>().ToArray() };
         public static implicit operator Object(Object[] array) => FromArray(array);
     }
-    public class String : Object { readonly string value; public String(string value) { this.value = value; } public override string ToString() => value; }
+    public class String(string value) : Object { public override string ToString() => value; }
     public class Exception : System.Exception { }
 }
 
-namespace Java.IO { public class File { public File(string path) { AbsolutePath = path; } public File(File dir, string name) : this(System.IO.Path.Combine(dir.AbsolutePath, name)) { } public readonly string AbsolutePath; } }
+namespace Java.IO { public class File(string path) { public File(File dir, string name) : this(System.IO.Path.Combine(dir.AbsolutePath, name)) { } public readonly string AbsolutePath = path; } }
 
-namespace Java.Interop { public class ExportAttribute : Attribute { public ExportAttribute(string name) { Name = name; } public readonly string Name; } }
+namespace Java.Interop { public class ExportAttribute(string name) : Attribute { public readonly string Name = name; } }
 
 namespace Android.Net
 {
-    public class Uri : Java.Lang.Object, IParcelable
+    public class Uri(string value) : Java.Lang.Object, IParcelable
     {
-        readonly string value;
-        Uri(string value) { this.value = value; }
-        public static Uri Parse(string uriString) => new Uri(uriString);
-        public string Host => value.Contains("://") && System.Uri.TryCreate(value, UriKind.Absolute, out var u) ? u.Host : null;
+        public static Uri Parse(string uriString) => new(uriString);
+        public string Host => value.Contains("://") ? new System.Uri(value).Host : null;
         public override string ToString() => value;
     }
 }
@@ -72,7 +70,7 @@ namespace Android.Net
 namespace Android.OS
 {
     public interface IParcelable { }
-    public class Bundle { internal readonly Dictionary<string, object> Map = new Dictionary<string, object>(); public string GetString(string key) => Map.GetValueOrDefault(key) as string; }
+    public class Bundle { internal readonly Dictionary<string, object> Map = new(); public string GetString(string key) => Map.GetValueOrDefault(key) as string; }
     public enum BuildVersionCodes { O = 26, Tiramisu = 33 }
     public static class Build { public static class VERSION { public static readonly BuildVersionCodes SdkInt = BuildVersionCodes.Tiramisu; } }
     public static class Environment { public const string DirectoryDownloads = "Download"; }
@@ -100,7 +98,7 @@ namespace Android.Content.PM
     public enum Permission { Denied = -1, Granted = 0 }
 }
 
-namespace Android.Content.Res { public class Resources { readonly Context context; internal Resources(Context c) { context = c; } public string GetText(int id) => context.Value("String", id); } }
+namespace Android.Content.Res { public class Resources(Context context) { public string GetText(int id) => context.Value("String", id); } }
 
 namespace Android.Content
 {
@@ -108,16 +106,16 @@ namespace Android.Content
     public class ActivityNotFoundException : System.Exception { }
     public class DialogClickEventArgs : EventArgs { }
     public abstract class BroadcastReceiver { public abstract void OnReceive(Context context, Intent intent); }
-    public class IntentFilter { public IntentFilter(string action) { Action = action; } internal readonly string Action; }
+    public class IntentFilter(string action) { internal readonly string Action = action; }
 
     public class Context
     {
         public const string NotificationService = "notification", DownloadService = "download";
-        static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter, Context Context)> receivers = new List<(BroadcastReceiver, IntentFilter, Context)>();
+        static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter, Context Context)> receivers = new();
         public Context BaseContext => this;
         public string PackageName => (string)Device.Manifest.Attribute("package");
         public Res.Resources Resources => new Res.Resources(this);
-        public ContentResolver ContentResolver { get; } = new ContentResolver();
+        public readonly ContentResolver ContentResolver = new();
         public Java.IO.File CacheDir => new Java.IO.File(System.IO.Path.GetDirectoryName(Device.Data("cache/")));
         public Java.Lang.Object GetSystemService(string name) => name == DownloadService ? DownloadManager.Instance : new NotificationManager();
         public virtual void StartActivity(Intent intent) => Device.Show("start: " + intent);
@@ -140,7 +138,7 @@ namespace Android.Content
         public string Action, Type;
         public Uri Data;
         public ClipData ClipData;
-        public readonly Bundle Extras = new Bundle();
+        public readonly Bundle Extras = new();
         public Intent SetAction(string action) { Action = action; return this; }
         public Intent SetDataAndType(Uri data, string type) { Data = data; Type = type; return this; }
         public Intent AddFlags(ActivityFlags flags) => this;
@@ -159,7 +157,7 @@ namespace Android.Content
 
     public class ClipData
     {
-        readonly List<Item> items = new List<Item>();
+        readonly List<Item> items = new();
         public ClipData(string label, string[] mimeTypes, Item item) { items.Add(item); }
         public void AddItem(Item item) => items.Add(item);
         public int ItemCount => items.Count;
@@ -180,10 +178,8 @@ namespace Android.Content
 namespace Android.Database
 {
     public interface ICursor { bool MoveToFirst(); int GetColumnIndex(string columnName); string GetString(int columnIndex); }
-    class Row : ICursor
+    class Row(string displayName) : ICursor
     {
-        readonly string displayName;
-        internal Row(string displayName) { this.displayName = displayName; }
         public bool MoveToFirst() => true;
         public int GetColumnIndex(string columnName) => columnName == Provider.IOpenableColumns.DisplayName ? 0 : -1;
         public string GetString(int columnIndex) => displayName;
@@ -209,7 +205,7 @@ namespace Android.Views
 
     public class View
     {
-        readonly ViewTreeObserver observer = new ViewTreeObserver();
+        readonly ViewTreeObserver observer = new();
         internal View Parent;
         public int Id;
         public ViewStates Visibility;
@@ -226,7 +222,7 @@ namespace Android.Views
 
     public class ViewGroup : View
     {
-        readonly List<View> children = new List<View>();
+        readonly List<View> children = new();
         public int ChildCount => children.Count;
         public View GetChildAt(int index) => children[index];
         public void AddView(View child) { children.Add(child); child.Parent = this; }
@@ -241,7 +237,7 @@ namespace Android.Views
     {
         internal readonly ViewGroup Content = new ViewGroup { Id = Android.Resource.Id.Content };
         public Window() { DecorView.AddView(Content); }
-        public ViewGroup DecorView { get; } = new ViewGroup();
+        public readonly ViewGroup DecorView = new();
         public void ClearFlags(WindowManagerFlags flags) { }
         public void SetBackgroundDrawable(Graphics.Drawables.Drawable drawable) { }
         public void SetStatusBarColor(Color color) { }
@@ -254,11 +250,9 @@ namespace Android.Widget
     public class TextView : View { }
     public class LinearLayout : ViewGroup { }
     public enum ToastLength { Short = 0, Long = 1 }
-    public class Toast
+    public class Toast(string text)
     {
-        readonly string text;
-        Toast(string text) { this.text = text; }
-        public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
+        public static Toast MakeText(Context context, string text, ToastLength duration) => new(text);
         public void Show() => Device.Show("toast: " + text);
     }
 }
@@ -298,7 +292,7 @@ namespace Android.App
         Result resultCode;
         Intent resultData;
         public Intent Intent;
-        public readonly Window Window = new Window();
+        public readonly Window Window = new();
         // Stand-in only: what the system does with the activity, and what the phone reads of it.
         public string Screen;
         public Intent Pending;
@@ -368,7 +362,7 @@ namespace Android.App
     }
 
     public enum NotificationImportance { Default = 3 }
-    public class NotificationChannel { public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; } public readonly string Id; public string Description; }
+    public class NotificationChannel(string id, string name, NotificationImportance importance) { public readonly string Id = id; public string Description; }
     public class NotificationManager : Java.Lang.Object { public void CreateNotificationChannel(NotificationChannel channel) => Device.Show("notification channel: " + channel.Id); }
 
     public class Dialog
@@ -383,11 +377,9 @@ namespace Android.App
 
     public class AlertDialog : Dialog
     {
-        public class Builder
+        public class Builder(Context context)
         {
-            readonly Context context;
-            readonly AlertDialog dialog = new AlertDialog();
-            public Builder(Context context) { this.context = context; }
+            readonly AlertDialog dialog = new();
             public void SetMessage(string message) => dialog.Message = message;
             public void SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) { dialog.Button = context.Resources.GetText(textId); dialog.Click = handler; }
             public AlertDialog Create() => dialog;
@@ -398,8 +390,8 @@ namespace Android.App
     public class DownloadManager : Java.Lang.Object
     {
         public const string ActionDownloadComplete = "android.intent.action.DOWNLOAD_COMPLETE", ActionViewDownloads = "android.intent.action.VIEW_DOWNLOADS", ExtraDownloadId = "extra_download_id";
-        internal static readonly DownloadManager Instance = new DownloadManager();
-        readonly List<Request> requests = new List<Request>();
+        internal static readonly DownloadManager Instance = new();
+        readonly List<Request> requests = new();
 
         public long Enqueue(Request request)
         {
@@ -420,12 +412,11 @@ namespace Android.App
         public Uri GetUriForDownloadedFile(long id) { lock (requests) return Uri.Parse("file://" + Device.Data(requests[(int)id - 1].Path)); }
         public string GetMimeTypeForDownloadedFile(long id) { lock (requests) return requests[(int)id - 1].MimeType; }
 
-        public class Request
+        public class Request(Uri uri)
         {
-            internal readonly Uri Uri;
-            internal readonly Dictionary<string, string> Headers = new Dictionary<string, string>();
+            internal readonly Uri Uri = uri;
+            internal readonly Dictionary<string, string> Headers = new();
             internal string MimeType, Title, Path;
-            public Request(Uri uri) { Uri = uri; }
             public void AllowScanningByMediaScanner() { }
             public void SetMimeType(string mimeType) => MimeType = mimeType;
             public void AddRequestHeader(string header, string value) => Headers[header] = value;
@@ -450,10 +441,9 @@ namespace Android.Webkit
         public string UserAgentString = "Mozilla/5.0 (Linux; Android 13; Phone; wv) AppleWebKit/537.36 (KHTML, like Gecko) Version/4.0 Chrome/120.0.0.0 Mobile Safari/537.36";
     }
 
-    public class DownloadEventArgs : EventArgs
+    public class DownloadEventArgs(string url, string userAgent, string contentDisposition, string mimetype) : EventArgs
     {
-        public DownloadEventArgs(string url, string userAgent, string contentDisposition, string mimetype) { Url = url; UserAgent = userAgent; ContentDisposition = contentDisposition; Mimetype = mimetype; }
-        public readonly string Url, UserAgent, ContentDisposition, Mimetype;
+        public readonly string Url = url, UserAgent = userAgent, ContentDisposition = contentDisposition, Mimetype = mimetype;
     }
 
     public class WebViewClient
@@ -479,8 +469,8 @@ namespace Android.Webkit
 
     public class CookieManager
     {
-        public static CookieManager Instance { get; } = new CookieManager();
-        internal readonly System.Net.CookieContainer Jar = new System.Net.CookieContainer();
+        public static readonly CookieManager Instance = new();
+        internal readonly System.Net.CookieContainer Jar = new();
         public string GetCookie(string url) => Jar.GetCookieHeader(new System.Uri(url));
         public void SetAcceptCookie(bool accept) { }
         public void SetAcceptThirdPartyCookies(WebView webview, bool accept) { }
@@ -493,20 +483,20 @@ namespace Android.Webkit
 
     public class MimeTypeMap
     {
-        static readonly Dictionary<string, string> types = new Dictionary<string, string> { ["txt"] = "text/plain", ["html"] = "text/html", ["png"] = "image/png", ["jpg"] = "image/jpeg", ["pdf"] = "application/pdf" };
-        public static MimeTypeMap Singleton { get; } = new MimeTypeMap();
+        static readonly Dictionary<string, string> types = new() { ["txt"] = "text/plain", ["html"] = "text/html", ["png"] = "image/png", ["jpg"] = "image/jpeg", ["pdf"] = "application/pdf" };
+        public static readonly MimeTypeMap Singleton = new();
         public string GetMimeTypeFromExtension(string extension) => types.GetValueOrDefault(extension.ToLower());
     }
 
     public class WebView : ViewGroup
     {
-        static readonly HttpClient http = new HttpClient(new HttpClientHandler { CookieContainer = CookieManager.Instance.Jar }) { Timeout = TimeSpan.FromSeconds(10) };
-        readonly List<string> history = new List<string>();
-        readonly Dictionary<string, Java.Lang.Object> bridges = new Dictionary<string, Java.Lang.Object>();
-        WebViewClient client = new WebViewClient();
-        WebChromeClient chrome = new WebChromeClient();
+        static readonly HttpClient http = new(new HttpClientHandler { CookieContainer = CookieManager.Instance.Jar }) { Timeout = TimeSpan.FromSeconds(10) };
+        readonly List<string> history = new();
+        readonly Dictionary<string, Java.Lang.Object> bridges = new();
+        WebViewClient client = new();
+        WebChromeClient chrome = new();
         int at = -1;
-        public readonly WebSettings Settings = new WebSettings();
+        public readonly WebSettings Settings = new();
         public string Url => at < 0 ? null : history[at];
         public event EventHandler<DownloadEventArgs> Download;
         public void SetWebViewClient(WebViewClient c) => client = c;

@@ -16,7 +16,7 @@ namespace Xamarin.Essentials
     {
         public static Task<string> GetAsync(string key) => Task.FromResult(File.Exists(Device.Data("secure/" + key)) ? File.ReadAllText(Device.Data("secure/" + key)) : null);
         public static Task SetAsync(string key, string value) { File.WriteAllText(Device.Data("secure/" + key), value); return Task.CompletedTask; }
-        public static bool Remove(string key) { var found = File.Exists(Device.Data("secure/" + key)); File.Delete(Device.Data("secure/" + key)); return found; }
+        public static bool Remove(string key) { var kept = File.Exists(Device.Data("secure/" + key)); File.Delete(Device.Data("secure/" + key)); return kept; }
     }
 
     public static class VersionTracking
@@ -28,7 +28,7 @@ namespace Xamarin.Essentials
 
     public static class MainThread { public static void BeginInvokeOnMainThread(Action action) => action(); }
 
-    public enum BrowserLaunchMode { SystemPreferred = 0, External = 1 }
+    public enum BrowserLaunchMode { SystemPreferred, External }
 
     public static class Browser { public static Task OpenAsync(string uri, BrowserLaunchMode launchMode) { Device.Show("browser: " + uri); return Task.CompletedTask; } }
 }

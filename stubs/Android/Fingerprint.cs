@@ -2,15 +2,13 @@
 using System;
 using System.Threading.Tasks;
 using Android;
-using Android.App;
 using Plugin.Fingerprint.Abstractions;
 
 namespace Plugin.Fingerprint.Abstractions
 {
-    public class AuthenticationRequestConfiguration
+    public class AuthenticationRequestConfiguration(string title, string reason)
     {
-        public AuthenticationRequestConfiguration(string title, string reason) { Title = title; Reason = reason; }
-        public readonly string Title, Reason;
+        public readonly string Title = title, Reason = reason;
         public bool AllowAlternativeAuthentication;
     }
 
@@ -21,22 +19,22 @@ namespace Plugin.Fingerprint
 {
     public static class CrossFingerprint
     {
-        public static FingerprintSensor Current { get; } = new FingerprintSensor();
-        public static void SetCurrentActivityResolver(Func<Activity> resolver) { }
+        public static readonly FingerprintSensor Current = new();
+        public static void SetCurrentActivityResolver(Func<Android.App.Activity> resolver) { }
     }
 
+    // The phone has a screen lock; the phone's user says whether a finger is enrolled and answers the prompt.
     public class FingerprintSensor
     {
-        // Stand-in only: whether a finger is enrolled (the phone has a screen lock), and the user's answer to the shown prompt.
         public static bool Enrolled = true;
         static TaskCompletionSource<FingerprintAuthenticationResult> prompt;
         public Task<bool> IsAvailableAsync(bool allowAlternativeAuthentication) => Task.FromResult(Enrolled || allowAlternativeAuthentication);
         public Task<FingerprintAuthenticationResult> AuthenticateAsync(AuthenticationRequestConfiguration config)
         {
-            prompt = new TaskCompletionSource<FingerprintAuthenticationResult>();
+            prompt = new();
             Device.Show($"fingerprint: {config.Title} - {config.Reason}");
             return prompt.Task;
         }
-        public static void Answer(bool ok) => prompt?.TrySetResult(new FingerprintAuthenticationResult { Authenticated = ok, Status = ok ? "Succeeded" : "Failed", ErrorMessage = ok ? null : "Not recognized" });
+        public static void Answer(bool ok) => prompt?.TrySetResult(new() { Authenticated = ok, Status = ok ? "Succeeded" : "Failed", ErrorMessage = ok ? null : "Not recognized" });
     }
 }

@@ -5,15 +5,15 @@ using Android;
 
 namespace Firebase.Messaging
 {
-    public class FirebaseMessaging : Java.Lang.Object
+    public class FirebaseMessaging
     {
-        public static FirebaseMessaging Instance { get; } = new FirebaseMessaging();
+        public static readonly FirebaseMessaging Instance = new();
 
         public Android.Gms.Tasks.Task GetToken()
         {
-            var file = Device.Data("firebase/token");
+            var file = Device.Data("firebase-token");
             if (!File.Exists(file)) File.WriteAllText(file, Guid.NewGuid().ToString("N"));
-            return new Android.Gms.Tasks.Task(new Java.Lang.String(File.ReadAllText(file)), null);
+            return new(new Java.Lang.String(File.ReadAllText(file)), null);
         }
     }
 }
