@@ -72,10 +72,7 @@ namespace BrivaVel {
 			public const int progressBar = 2131230723;
 			
 			// aapt resource value: 0x7f080004
-			public const int qr_surface = 2131230724;
-			
-			// aapt resource value: 0x7f080005
-			public const int web_view = 2131230725;
+			public const int web_view = 2131230724;
 			
 			static Id() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -92,9 +89,6 @@ namespace BrivaVel {
 			
 			// aapt resource value: 0x7f0b0001
 			public const int error_screen = 2131427329;
-			
-			// aapt resource value: 0x7f0b0002
-			public const int qr_scanner = 2131427330;
 			
 			static Layout() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();

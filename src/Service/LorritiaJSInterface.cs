@@ -1,12 +1,7 @@
-using Android;
 using Android.App;
-using Android.Content;
-using Android.Content.PM;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
-using AndroidX.Core.App;
-using AndroidX.Core.Content;
 using Java.Interop;
 using Xamarin.Essentials;
 
@@ -45,17 +40,6 @@ namespace BrivaVel.Service
         public void SetLoading(bool loading)
         {
             activity.RunOnUiThread(() => progressBar.Visibility = loading ? ViewStates.Visible : ViewStates.Invisible);
-        }
-
-        [JavascriptInterface, Export("ScanQrCode")]
-        public void ScanQrCode()
-        {
-            if (ContextCompat.CheckSelfPermission(activity, Manifest.Permission.Camera) != Permission.Granted)
-            {
-                ActivityCompat.RequestPermissions(activity, new string[] { Manifest.Permission.Camera }, 02);
-                return;
-            }
-            activity.RunOnUiThread(() => activity.StartActivityForResult(new Intent(activity, typeof(QrScannerActivity)), MainActivity.REQUESTCODE_QrScanner));
         }
 
         [JavascriptInterface, Export("ShowDownloads")]

@@ -1,12 +1,7 @@
 using System;
 using Android.App;
-using Android.Content;
-using Android.OS;
-using Android.Provider;
-using Android.Views;
 using Android.Webkit;
 using Android.Widget;
-using AndroidX.Core.Content;
 using AndroidX.SwipeRefreshLayout.Widget;
 
 namespace BrivaVel.Service
@@ -27,34 +22,6 @@ namespace BrivaVel.Service
             this.upload = upload;
             this.videoLayout = videoLayout;
             this.pageLayout = pageLayout;
-        }
-
-        public override bool OnShowFileChooser(WebView webView, IValueCallback filePathCallback, FileChooserParams fileChooserParams)
-        {
-            upload(FILECHOOSER_RESET, null);
-            upload(FILECHOOSER_RESULTCODE, filePathCallback);
-            MainActivity.mUploadMessage9 = filePathCallback;
-            var photo = new Java.IO.File(activity.CacheDir, "photo_" + DateTime.Now.Ticks + ".jpg");
-            MainActivity.mCameraPhotoPath = FileProvider.GetUriForFile(activity, activity.PackageName + ".fileprovider", photo);
-            var camera = new Intent(MediaStore.ActionImageCapture).PutExtra(MediaStore.ExtraOutput, MainActivity.mCameraPhotoPath);
-            var chooser = Intent.CreateChooser(fileChooserParams.CreateIntent(), null);
-            chooser.PutExtra(Intent.ExtraInitialIntents, new IParcelable[] { camera });
-            activity.StartActivityForResult(chooser, MainActivity.REQUESTCODE_FileChooser);
-            return true;
-        }
-
-        public override void OnShowCustomView(View view, ICustomViewCallback callback)
-        {
-            videoLayout.AddView(view);
-            videoLayout.Visibility = ViewStates.Visible;
-            pageLayout.Visibility = ViewStates.Gone;
-        }
-
-        public override void OnHideCustomView()
-        {
-            videoLayout.RemoveAllViews();
-            videoLayout.Visibility = ViewStates.Gone;
-            pageLayout.Visibility = ViewStates.Visible;
         }
     }
 }

@@ -31,7 +31,7 @@ namespace Android
         internal static XElement Manifest => XElement.Load(App("Properties/AndroidManifest.xml"));
         internal static string Data(string path) { var p = System.IO.Path.Combine(DataDir, path); Directory.CreateDirectory(System.IO.Path.GetDirectoryName(p)); return p; }
     }
-    public class Manifest { public static class Permission { public const string Camera = "android.permission.CAMERA", PostNotifications = "android.permission.POST_NOTIFICATIONS", ReadExternalStorage = "android.permission.READ_EXTERNAL_STORAGE", WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE"; } }
+    public class Manifest { public static class Permission { public const string PostNotifications = "android.permission.POST_NOTIFICATIONS", ReadExternalStorage = "android.permission.READ_EXTERNAL_STORAGE", WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE"; } }
     public static class Resource { public static class Id { public const int Content = 16908290; } }
 }
 
@@ -52,8 +52,6 @@ namespace Java.Lang
     public class String(string value) : Object { public override string ToString() => value; }
     public class Exception : System.Exception { }
 }
-
-namespace Java.IO { public class File(string path) { public File(File dir, string name) : this(System.IO.Path.Combine(dir.AbsolutePath, name)) { } public readonly string AbsolutePath = path; } }
 
 namespace Java.Interop { public class ExportAttribute(string name) : Attribute { public readonly string Name = name; } }
 
@@ -116,7 +114,6 @@ namespace Android.Content
         public string PackageName => (string)Device.Manifest.Attribute("package");
         public Res.Resources Resources => new Res.Resources(this);
         public readonly ContentResolver ContentResolver = new();
-        public Java.IO.File CacheDir => new Java.IO.File(System.IO.Path.GetDirectoryName(Device.Data("cache/")));
         public Java.Lang.Object GetSystemService(string name) => name == DownloadService ? DownloadManager.Instance : new NotificationManager();
         public virtual void StartActivity(Intent intent) => Device.Show("start: " + intent);
         public Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) { lock (receivers) receivers.Add((receiver, filter, this)); return null; }
@@ -129,12 +126,10 @@ namespace Android.Content
 
     public class Intent : Java.Lang.Object, IParcelable
     {
-        public const string ActionSend = "android.intent.action.SEND", ActionSendMultiple = "android.intent.action.SEND_MULTIPLE", ActionView = "android.intent.action.VIEW", ActionGetContent = "android.intent.action.GET_CONTENT", ActionChooser = "android.intent.action.CHOOSER", CategoryDefault = "android.intent.category.DEFAULT";
-        public const string ExtraText = "android.intent.extra.TEXT", ExtraStream = "android.intent.extra.STREAM", ExtraIntent = "android.intent.extra.INTENT", ExtraInitialIntents = "android.intent.extra.INITIAL_INTENTS";
+        public const string ActionSend = "android.intent.action.SEND", ActionSendMultiple = "android.intent.action.SEND_MULTIPLE", ActionView = "android.intent.action.VIEW", CategoryDefault = "android.intent.category.DEFAULT";
+        public const string ExtraText = "android.intent.extra.TEXT", ExtraStream = "android.intent.extra.STREAM";
         public Intent() { }
         public Intent(string action, Uri uri = null) { Action = action; Data = uri; }
-        public Intent(Context packageContext, System.Type type) { Component = type; }
-        internal readonly System.Type Component;
         public string Action, Type;
         public Uri Data;
         public ClipData ClipData;
@@ -149,10 +144,7 @@ namespace Android.Content
         Intent Put(string name, object value) { Extras.Map[name] = value; return this; }
         public string GetStringExtra(string name) => Extras.GetString(name);
         public long GetLongExtra(string name, long defaultValue) => Extras.Map.GetValueOrDefault(name) as long? ?? defaultValue;
-        public Java.Lang.Object GetParcelableExtra(string name) => Extras.Map.GetValueOrDefault(name) as Java.Lang.Object;
-        public IParcelable[] GetParcelableArrayExtra(string name) => Extras.Map.GetValueOrDefault(name) as IParcelable[];
-        public static Intent CreateChooser(Intent target, string title) => new Intent(ActionChooser).PutExtra(ExtraIntent, target);
-        public override string ToString() => string.Join(" ", new[] { Action ?? Component?.Name, Data?.ToString(), Type }.Where(s => s != null));
+        public override string ToString() => string.Join(" ", new[] { Action, Data?.ToString(), Type }.Where(s => s != null));
     }
 
     public class ClipData
@@ -171,7 +163,6 @@ namespace Android.Content
         public Database.ICursor Query(Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => new Database.Row(System.IO.Path.GetFileName(PathOf(uri)));
         public string GetType(Uri uri) => MimeTypeMap.Singleton.GetMimeTypeFromExtension(System.IO.Path.GetExtension(PathOf(uri)).TrimStart('.')) ?? "application/octet-stream";
         public Stream OpenInputStream(Uri uri) => File.OpenRead(PathOf(uri));
-        public Stream OpenOutputStream(Uri uri) => File.Create(PathOf(uri));
     }
 }
 
@@ -189,7 +180,6 @@ namespace Android.Database
 namespace Android.Provider
 {
     public interface IOpenableColumns { const string DisplayName = "_display_name"; }
-    public static class MediaStore { public const string ActionImageCapture = "android.media.action.IMAGE_CAPTURE", ExtraOutput = "output"; }
 }
 
 namespace Android.Views
@@ -200,7 +190,6 @@ namespace Android.Views
     public class KeyEvent { public bool IsCanceled { get; set; } }
     public interface IMenu { }
     public interface IMenuItem { }
-    public interface ISurfaceHolder { }
     public class ViewTreeObserver { public event EventHandler GlobalLayout; public void DispatchOnGlobalLayout() => GlobalLayout?.Invoke(this, EventArgs.Empty); }
 
     public class View
@@ -230,8 +219,6 @@ namespace Android.Views
         public override View FindViewById(int id) => base.FindViewById(id) ?? children.Select(c => c.FindViewById(id)).FirstOrDefault(v => v != null);
     }
 
-    public class SurfaceView : View, ISurfaceHolder { public ISurfaceHolder Holder => this; }
-
     // Stand-in for the window: it keeps its content view; flags and colours are not drawn.
     public class Window
     {
@@ -257,28 +244,6 @@ namespace Android.Widget
     }
 }
 
-namespace Android.Hardware
-{
-    public class Camera
-    {
-        static Camera open;
-        IPreviewCallback callback;
-        bool previewing;
-        public static Camera Open() => open = new Camera();
-        public Parameters GetParameters() => new Parameters();
-        public void SetPreviewDisplay(ISurfaceHolder holder) { }
-        public void SetPreviewCallback(IPreviewCallback cb) => callback = cb;
-        public void StartPreview() => previewing = true;
-        public void StopPreview() => previewing = false;
-        public void Release() { if (open == this) open = null; }
-        // Stand-in only: the frame that the open camera sees.
-        public static void See(byte[] frame) { var c = open; if (c != null && c.previewing) c.callback?.OnPreviewFrame(frame, c); }
-        public interface IPreviewCallback { void OnPreviewFrame(byte[] data, Camera camera); }
-        public class Parameters { public Size PreviewSize => new Size { Width = 640, Height = 480 }; }
-        public class Size { public int Width, Height; }
-    }
-}
-
 namespace Android.App
 {
     public class ActivityAttribute : Attribute { public string Label, Theme; public bool MainLauncher; public Content.PM.LaunchMode LaunchMode; public Content.PM.ConfigChanges ConfigurationChanges; }
@@ -287,22 +252,16 @@ namespace Android.App
 
     public class Activity : Context
     {
-        Activity caller;
-        int requestCode;
-        Result resultCode;
-        Intent resultData;
         public Intent Intent;
         public readonly Window Window = new();
         // Stand-in only: what the system does with the activity, and what the phone reads of it.
         public string Screen;
-        public Intent Pending;
         public void Create(Intent intent, Bundle state) { Intent = intent; OnCreate(state); if (Intent == null) return; if (state != null) OnRestoreInstanceState(state); OnResume(); }
         public void Pause() => OnPause();
         public void Resume() { OnRestart(); OnResume(); }
         public void NewIntent(Intent intent) => OnNewIntent(intent);
         public Bundle Save() { var state = new Bundle(); OnSaveInstanceState(state); return state; }
         public void Destroy() => OnDestroy();
-        public void Answer(Result result, Intent data) { Pending = null; OnActivityResult(requestCode, result, data); Resume(); }
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnRestart() { }
@@ -322,7 +281,6 @@ namespace Android.App
         public void RunOnUiThread(Action action) => action();
         public T FindViewById<T>(int id) where T : View => Window.DecorView.FindViewById<T>(id);
         public bool MoveTaskToBack(bool nonRoot) { Device.Show("moved to back"); return true; }
-        public void SetResult(Result resultCode, Intent data) { this.resultCode = resultCode; resultData = data; }
 
         public void SetContentView(int layoutResID)
         {
@@ -342,27 +300,11 @@ namespace Android.App
             return view;
         }
 
-        public void StartActivityForResult(Intent intent, int requestCode)
-        {
-            Pause();
-            this.requestCode = requestCode;
-            if (intent.Component == null) { Pending = intent; Device.Show("start for result: " + intent); return; }
-            var activity = (Activity)Activator.CreateInstance(intent.Component);
-            activity.caller = this;
-            activity.Create(intent, null);
-        }
-
-        public void Finish()
-        {
-            Intent = null;
-            Device.Show("finish: " + GetType().Name);
-            OnDestroy();
-            caller?.Answer(resultCode, resultData);
-        }
+        public void Finish() { Intent = null; Device.Show("finish: " + GetType().Name); OnDestroy(); }
     }
 
     public enum NotificationImportance { Default = 3 }
-    public class NotificationChannel(string id, string name, NotificationImportance importance) { public readonly string Id = id; public string Description; }
+    public class NotificationChannel { public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; } public readonly string Id; public string Description; }
     public class NotificationManager : Java.Lang.Object { public void CreateNotificationChannel(NotificationChannel channel) => Device.Show("notification channel: " + channel.Id); }
 
     public class Dialog
@@ -456,15 +398,7 @@ namespace Android.Webkit
 
     public class WebChromeClient
     {
-        public virtual bool OnShowFileChooser(WebView webView, IValueCallback filePathCallback, FileChooserParams fileChooserParams) => false;
-        public virtual void OnShowCustomView(View view, ICustomViewCallback callback) { }
-        public virtual void OnHideCustomView() { }
-        public interface ICustomViewCallback { }
-        public abstract class FileChooserParams
-        {
-            public abstract Intent CreateIntent();
-            public static Uri[] ParseResult(int resultCode, Intent data) => resultCode == (int)Result.Ok && data?.Data != null ? new[] { data.Data } : null;
-        }
+        public abstract class FileChooserParams { public static Uri[] ParseResult(int resultCode, Intent data) => resultCode == (int)Result.Ok && data?.Data != null ? new[] { data.Data } : null; }
     }
 
     public class CookieManager
@@ -511,8 +445,6 @@ namespace Android.Webkit
 
         // Stand-in only: what the page and its user do.
         public void Tap(string url) { if (!client.ShouldOverrideUrlLoading(this, url)) LoadUrl(url); }
-        public void Upload() => chrome.OnShowFileChooser(this, new PageFiles(), new FileInput());
-        public void Fullscreen(bool on) { if (on) chrome.OnShowCustomView(new View(), null); else chrome.OnHideCustomView(); }
         public void CallJs(string interfaceName, string method, string[] args)
         {
             var bridge = bridges[interfaceName];
@@ -535,7 +467,5 @@ namespace Android.Webkit
             client.OnPageFinished(this, url);
         }
 
-        class FileInput : WebChromeClient.FileChooserParams { public override Intent CreateIntent() => new Intent(Intent.ActionGetContent) { Type = "*/*" }; }
-        class PageFiles : IValueCallback { public void OnReceiveValue(Java.Lang.Object value) => Device.Show("page got files: " + (value?.Items?.Length > 0 ? string.Join(" ", value.Items) : "none")); }
     }
 }

@@ -20,8 +20,6 @@ namespace AndroidX.Core.Content
         public static Permission CheckSelfPermission(Context context, string permission) => Device.Manifest.Elements("uses-permission").Any(e => (string)e.Attribute(Device.A + "name") == permission) ? Permission.Granted : Permission.Denied;
         public static int GetColor(Context context, int id) => Convert.ToInt32(context.Value("Color", id).Replace("#", "FF"), 16);
     }
-
-    public class FileProvider { public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file) => Android.Net.Uri.Parse($"content://{authority}/{System.IO.Path.GetRelativePath(Device.DataDir, file.AbsolutePath)}"); }
 }
 
 namespace AndroidX.SwipeRefreshLayout.Widget

@@ -6,16 +6,13 @@ using System.Linq;
 using Android;
 using Android.App;
 using Android.Content;
-using Android.Hardware;
 using Android.OS;
-using Android.Provider;
 using Android.Views;
 using Android.Webkit;
 using AndroidX.SwipeRefreshLayout.Widget;
 using BrivaVel;
 using Google.Android.Material.FloatingActionButton;
 using Plugin.Fingerprint;
-using ZXing.QrCode;
 using Uri = Android.Net.Uri;
 
 namespace StandIn
@@ -58,13 +55,6 @@ namespace StandIn
             ["sharetext"] = a => App.NewIntent(new Intent(Intent.ActionSend) { Type = "text/plain", ClipData = new ClipData("text", null, new ClipData.Item(a[0])) }.PutExtra(Intent.ExtraText, string.Join(" ", a))),
             ["tap"] = a => Web.Tap(a[0]),
             ["js"] = a => Web.CallJs("JSCS", a[0], a[1..]),
-            ["upload"] = a => Web.Upload(),
-            ["pick"] = a => App.Answer(Result.Ok, a.Length > 1 ? new Intent { ClipData = Clip(a.Select(File).ToArray()) } : new Intent { Data = File(a[0]) }),
-            ["photo"] = a => Photo(),
-            ["cancel"] = a => App.Answer(Result.Canceled, null),
-            ["qr"] = a => Camera.See(Frame(string.Join(" ", a))),
-            ["video"] = a => Web.Fullscreen(true),
-            ["endvideo"] = a => Web.Fullscreen(false),
             ["keyboard"] = a => { Device.Keyboard = a[0] == "open"; App.Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout(); },
             ["back"] = a => App.OnKeyUp(Keycode.Back, new KeyEvent()),
             ["longback"] = a => { App.OnKeyLongPress(Keycode.Back, new KeyEvent()); App.OnKeyUp(Keycode.Back, new KeyEvent { IsCanceled = true }); },
@@ -98,24 +88,6 @@ namespace StandIn
             var clip = new ClipData("files", null, new ClipData.Item(files[0]));
             foreach (var file in files.Skip(1)) clip.AddItem(new ClipData.Item(file));
             return clip;
-        }
-
-        // The camera app: writes a photo to the output that the chooser's camera intent names, then answers.
-        void Photo()
-        {
-            var camera = (Intent)App.Pending.GetParcelableArrayExtra(Intent.ExtraInitialIntents)[0];
-            using (var photo = App.ContentResolver.OpenOutputStream((Uri)camera.GetParcelableExtra(MediaStore.ExtraOutput))) photo.Write(new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
-            App.Answer(Result.Ok, null);
-        }
-
-        // What the camera sees: TEXT as a QR code in a grey NV21 preview frame.
-        static byte[] Frame(string text)
-        {
-            var size = new Camera.Parameters().PreviewSize;
-            var code = new QRCodeWriter().encode(text, ZXing.BarcodeFormat.QR_CODE, size.Width, size.Height);
-            var frame = Enumerable.Repeat((byte)128, size.Width * size.Height * 3 / 2).ToArray();
-            for (var i = 0; i < size.Width * size.Height; i++) frame[i] = code[i % size.Width, i / size.Width] ? (byte)0 : (byte)255;
-            return frame;
         }
 
         static void Look(View view)

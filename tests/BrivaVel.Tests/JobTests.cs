@@ -1,7 +1,6 @@
 using System.IO;
 using Android.App;
 using Android.Content;
-using Android.Hardware;
 using Android.Webkit;
 using BrivaVel.Service;
 using Xunit;
@@ -23,12 +22,9 @@ namespace BrivaVel.Tests
         [InlineData("tap URL/a|recreate", "DoAppDisconnect();\nscreen: activity_main\n|/a (200)")]
         [InlineData("share DIR/a.txt DIR/BlockedFile DIR/b.png|sharetext hi", "received a.txt (5 bytes, text/plain) item 0 of 3|b.png (3 bytes, image/png) item 2 of 3|-0.txt (2 bytes, text/plain) item 0 of 1")]
         [InlineData("tap URL/files/a.txt", "download complete: a.txt\nstart: android.intent.action.VIEW file://|/phone/Download/a.txt text/plain\n")]
-        [InlineData("upload|pick DIR/a.txt|upload|pick DIR/a.txt DIR/b.png|upload|photo|upload|cancel", "files: file://|/a.txt\n|files: file://|/a.txt file://|/b.png\n|files: content://com.brivavel.lorritia.fileprovider/cache/photo_|.jpg\n|files: none\n")]
-        [InlineData("video|look|endvideo|look", "WebChromClient: Visible\nview mySwipeRefreshlayout: Gone|WebChromClient: Gone\nview mySwipeRefreshlayout: Visible")]
         [InlineData("js SetPreference BiometricEnabled 1|restart|look|finger fail|finger ok|look|finger none|restart|press", "web_view: Invisible|fingerprint: |web_view: Visible|[Cancel]|finish: MainActivity\n|$")]
         [InlineData("finger none|js SetPreference BiometricEnabled 1|js SetPreference BiometricFallbackPasswordExpireEnabled 1|restart", "js: DoAutoLogout('android');\ntoast: ")]
         [InlineData("js SetLoading true|look|js ShowDownloads", "progressBar: Visible|start: android.intent.action.VIEW_DOWNLOADS")]
-        [InlineData("js ScanQrCode|qr no link|js ScanQrCode|qr URL/news/7", "screen: qr_scanner|finish: QrScannerActivity\njs: DoAppReconnect();\n|/news/7?pushtoken=")]
         public void CommandsShowOnScreen(string commands, string shown)
         {
             using var run = new Run();
@@ -66,15 +62,6 @@ namespace BrivaVel.Tests
             Assert.Equal("alpha", File.ReadAllText(run.Dir + "/phone/Download/a.txt"));
             new DownloadBroadcastReceiver().OnReceive(run.Phone.App, new Intent(DownloadManager.ActionDownloadComplete).PutExtra(DownloadManager.ExtraDownloadId, 0));
             run.Do("$");
-        }
-
-        [Fact]
-        public void ScannerStaysOpenOnAFrameWithNoCode()
-        {
-            using var run = new Run();
-            run.Do("screen: qr_scanner", "js ScanQrCode");
-            Camera.See(new byte[640 * 480 * 3 / 2]);
-            run.Do("finish: QrScannerActivity", "qr no link");
         }
     }
 }
