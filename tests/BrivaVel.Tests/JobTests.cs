@@ -12,18 +12,20 @@ namespace BrivaVel.Tests
         // A job a row: the phone's commands, split at "|", and what they print, in that order.
         [Theory]
         [InlineData("restart", "notification channel: lorritia_android_channel|?isapp=android&cversion=1.0&cbuild=1&pushtoken=")]
-        [InlineData("open news/1|restart URL/news/2|open https://www.example.org/", "/news/1?pushtoken=|/news/2?pushtoken=|browser: https://www.example.org/\n|$")]
-        [InlineData("tap URL/a|tap https://www.example.org/|tap mailto:a@b.org", "/a (200)\nbrowser: https://www.example.org/\nstart: android.intent.action.VIEW mailto:a@b.org\n|$")]
-        [InlineData("keyboard open|keyboard open|keyboard close", "js: KeyboardShow('android');\njs: KeyboardHide('android');\n|$")]
-        [InlineData("pause|resume", "js: DoAppDisconnect();\njs: DoAppReconnect();\n|$")]
-        [InlineData("tap URL/a|back|back|tap URL/b|longback", "cbuild=1 (200)\nmoved to back\n|/b (200)|cbuild=1 (200)\n|$")]
-        [InlineData("tap URL/a|refresh|js SetSwipeRefreshEnabled false|refresh", "/a?pushtoken=|(200)\n|$")]
+        [InlineData("open news/1|restart URL/news/2|open https://www.example.org/", "/news/1?pushtoken=|/news/2?pushtoken=|browser: https://www.example.org/\n$")]
+        [InlineData("tap URL/a|tap https://www.example.org/|tap mailto:a@b.org", "/a (200)\nbrowser: https://www.example.org/\nstart: android.intent.action.VIEW mailto:a@b.org\n$")]
+        [InlineData("keyboard open|keyboard open|keyboard close", "=js: KeyboardShow('android');\njs: KeyboardHide('android');\n")]
+        [InlineData("pause|resume", "=js: DoAppDisconnect();\njs: DoAppReconnect();\n")]
+        [InlineData("tap URL/a|back|back|tap URL/b|longback", "cbuild=1 (200)\nmoved to back\n|/b (200)|cbuild=1 (200)\n$")]
+        [InlineData("tap URL/a|refresh|refresh", "/a?pushtoken=|!&pushtoken")]
+        [InlineData("js SetSwipeRefreshEnabled false|refresh", "=")]
         [InlineData("tap http://127.0.0.1:1/|retry", "screen: error_screen|isapp=android&pushtoken=")]
         [InlineData("tap URL/a|recreate", "DoAppDisconnect();\nscreen: activity_main\n|/a (200)")]
-        [InlineData("share DIR/a.txt DIR/BlockedFile DIR/b.png|sharetext hi", "received a.txt (5 bytes, text/plain) item 0 of 3|b.png (3 bytes, image/png) item 2 of 3|-0.txt (2 bytes, text/plain) item 0 of 1")]
+        [InlineData("share DIR/a.txt DIR/BlockedFile DIR/b.png", "received a.txt (5 bytes, text/plain) item 0 of 3|b.png (3 bytes, image/png) item 2 of 3|!BlockedFile")]
+        [InlineData("sharetext hi", "-0.txt (2 bytes, text/plain) item 0 of 1")]
         [InlineData("tap URL/files/a.txt", "download complete: a.txt\nstart: android.intent.action.VIEW file://|/phone/Download/a.txt text/plain\n")]
-        [InlineData("js SetPreference BiometricEnabled 1|restart|look|finger fail|finger ok|look|finger none|restart|press", "web_view: Invisible|fingerprint: |web_view: Visible|[Cancel]|finish: MainActivity\n|$")]
-        [InlineData("finger none|js SetPreference BiometricEnabled 1|js SetPreference BiometricFallbackPasswordExpireEnabled 1|restart", "js: DoAutoLogout('android');\ntoast: ")]
+        [InlineData("js SetPreference BiometricEnabled 1|restart|look|finger fail|finger ok|look|finger none|restart|press", "web_view: Invisible|fingerprint: |web_view: Visible|[Cancel]|finish: MainActivity\n$")]
+        [InlineData("finger none|js SetPreference BiometricEnabled 1|js SetPreference BiometricFallbackPasswordExpireEnabled 1|restart|look", "js: DoAutoLogout('android');\ntoast: |web_view: Visible")]
         [InlineData("js SetLoading true|look|js ShowDownloads", "progressBar: Visible|start: android.intent.action.VIEW_DOWNLOADS")]
         public void CommandsShowOnScreen(string commands, string shown)
         {
@@ -60,8 +62,9 @@ namespace BrivaVel.Tests
             using var run = new Run();
             run.Do("start: ", "tap URL/files/a.txt");
             Assert.Equal("alpha", File.ReadAllText(run.Dir + "/phone/Download/a.txt"));
+            var shown = run.ToString();
             new DownloadBroadcastReceiver().OnReceive(run.Phone.App, new Intent(DownloadManager.ActionDownloadComplete).PutExtra(DownloadManager.ExtraDownloadId, 0));
-            run.Do("$");
+            Assert.Equal(shown, run.ToString());
         }
     }
 }

@@ -38,7 +38,7 @@ namespace BrivaVel.Tests
             lock (screen) return screen.ToString();
         }
 
-        // Does the commands (URL/: the portal, DIR/: the folder) and waits until what they print holds the parts in that order; "$" last: nothing more.
+        // Does the commands (URL/: the portal, DIR/: the folder) and waits until what they print holds the parts in that order ("text$": at the end, "!text": nowhere, "=text": all of it).
         public void Do(string parts, params string[] lines)
         {
             var from = ToString().Length;
@@ -58,11 +58,16 @@ namespace BrivaVel.Tests
             var at = 0;
             foreach (var part in parts.Split('|'))
             {
-                if (part == "$" || (at = shown.IndexOf(part, at)) < 0)
+                var text = part.Trim('!', '=', '$');
+                var found = part.StartsWith('!') ? (shown.Contains(text) ? -1 : at)
+                    : part.StartsWith('=') ? (shown == text ? 0 : -1)
+                    : part.EndsWith('$') ? (shown.EndsWith(text) ? shown.Length - text.Length : -1)
+                    : shown.IndexOf(text, at);
+                if (found < at)
                 {
-                    return at == shown.Length;
+                    return false;
                 }
-                at += part.Length;
+                at = part.StartsWith('!') ? at : found + text.Length;
             }
             return true;
         }
