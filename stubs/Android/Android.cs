@@ -111,7 +111,6 @@ namespace Android.Content
         public const string NotificationService = "notification", DownloadService = "download";
         static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter, Context Context)> receivers = new();
         public Context BaseContext => this;
-        public string PackageName => (string)Device.Manifest.Attribute("package");
         public Res.Resources Resources => new Res.Resources(this);
         public readonly ContentResolver ContentResolver = new();
         public Java.Lang.Object GetSystemService(string name) => name == DownloadService ? DownloadManager.Instance : new NotificationManager();
@@ -428,13 +427,12 @@ namespace Android.Webkit
         readonly List<string> history = new();
         readonly Dictionary<string, Java.Lang.Object> bridges = new();
         WebViewClient client = new();
-        WebChromeClient chrome = new();
         int at = -1;
         public readonly WebSettings Settings = new();
         public string Url => at < 0 ? null : history[at];
         public event EventHandler<DownloadEventArgs> Download;
         public void SetWebViewClient(WebViewClient c) => client = c;
-        public void SetWebChromeClient(WebChromeClient c) => chrome = c;
+        public void SetWebChromeClient(WebChromeClient c) { }
         public void AddJavascriptInterface(Java.Lang.Object obj, string interfaceName) => bridges[interfaceName] = obj;
         public void EvaluateJavascript(string script, IValueCallback resultCallback) => Device.Show("js: " + script);
         public void LoadUrl(string url) => Device.Post(() => Open(url, true));
@@ -466,6 +464,5 @@ namespace Android.Webkit
             Device.Show($"page: {url} ({(int)response.StatusCode})");
             client.OnPageFinished(this, url);
         }
-
     }
 }
