@@ -14,14 +14,7 @@ namespace BrivaVel.Service
             }
             var dm = (DownloadManager)context.GetSystemService(Context.DownloadService);
             var view = new Intent(Intent.ActionView).SetDataAndType(dm.GetUriForDownloadedFile(id), dm.GetMimeTypeForDownloadedFile(id));
-            try
-            {
-                context.StartActivity(view.AddFlags(ActivityFlags.GrantReadUriPermission | ActivityFlags.NewTask));
-            }
-            catch (ActivityNotFoundException)
-            {
-                context.StartActivity(new Intent(DownloadManager.ActionViewDownloads).AddFlags(ActivityFlags.NewTask));
-            }
+            context.StartActivity(view.AddFlags(ActivityFlags.GrantReadUriPermission | ActivityFlags.NewTask));
         }
     }
 }

@@ -101,7 +101,6 @@ namespace Android.Content.Res { public class Resources(Context context) { public
 namespace Android.Content
 {
     [Flags] public enum ActivityFlags { GrantReadUriPermission = 1, NewTask = 268435456 }
-    public class ActivityNotFoundException : System.Exception { }
     public class DialogClickEventArgs : EventArgs { }
     public abstract class BroadcastReceiver { public abstract void OnReceive(Context context, Intent intent); }
     public class IntentFilter(string action) { internal readonly string Action = action; }
@@ -158,7 +157,7 @@ namespace Android.Content
 
     public class ContentResolver
     {
-        static string PathOf(Uri uri) { var s = uri.ToString(); return s.StartsWith("file://") ? s.Substring(7) : Device.Data(s.Substring(s.IndexOf('/', 10) + 1)); }
+        static string PathOf(Uri uri) => uri.ToString().Substring(7);
         public Database.ICursor Query(Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => new Database.Row(System.IO.Path.GetFileName(PathOf(uri)));
         public string GetType(Uri uri) => MimeTypeMap.Singleton.GetMimeTypeFromExtension(System.IO.Path.GetExtension(PathOf(uri)).TrimStart('.')) ?? "application/octet-stream";
         public Stream OpenInputStream(Uri uri) => File.OpenRead(PathOf(uri));

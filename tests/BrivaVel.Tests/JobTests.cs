@@ -23,7 +23,6 @@ namespace BrivaVel.Tests
         [InlineData("tap URL/a|recreate", "DoAppDisconnect();\nscreen: activity_main\n|/a (200)")]
         [InlineData("share DIR/a.txt DIR/BlockedFile DIR/b.png", "received a.txt (5 bytes, text/plain) item 0 of 3|b.png (3 bytes, image/png) item 2 of 3|!BlockedFile")]
         [InlineData("sharetext hi", "-0.txt (2 bytes, text/plain) item 0 of 1")]
-        [InlineData("tap URL/files/a.txt", "download complete: a.txt\nstart: android.intent.action.VIEW file://|/phone/Download/a.txt text/plain\n")]
         [InlineData("js SetPreference BiometricEnabled 1|restart|look|finger fail|finger ok|look|finger none|restart|press", "web_view: Invisible|fingerprint: |web_view: Visible|[Cancel]|finish: MainActivity\n$")]
         [InlineData("finger none|js SetPreference BiometricEnabled 1|js SetPreference BiometricFallbackPasswordExpireEnabled 1|restart|look", "js: DoAutoLogout('android');\ntoast: |web_view: Visible")]
         [InlineData("js SetLoading true|look|js ShowDownloads", "progressBar: Visible|start: android.intent.action.VIEW_DOWNLOADS")]
@@ -60,7 +59,7 @@ namespace BrivaVel.Tests
         public void DownloadIsTheFileAndOnlyItsOwnCompletionOpensIt()
         {
             using var run = new Run();
-            run.Do("start: ", "tap URL/files/a.txt");
+            run.Do("download complete: a.txt\nstart: android.intent.action.VIEW file://|/phone/Download/a.txt text/plain\n", "tap URL/files/a.txt");
             Assert.Equal("alpha", File.ReadAllText(run.Dir + "/phone/Download/a.txt"));
             var shown = run.ToString();
             new DownloadBroadcastReceiver().OnReceive(run.Phone.App, new Intent(DownloadManager.ActionDownloadComplete).PutExtra(DownloadManager.ExtraDownloadId, 0));
