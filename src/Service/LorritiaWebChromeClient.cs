@@ -1,5 +1,6 @@
 using System;
 using Android.App;
+using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using AndroidX.SwipeRefreshLayout.Widget;
@@ -22,6 +23,20 @@ namespace BrivaVel.Service
             this.upload = upload;
             this.videoLayout = videoLayout;
             this.pageLayout = pageLayout;
+        }
+
+        public override void OnShowCustomView(View view, ICustomViewCallback callback)
+        {
+            videoLayout.AddView(view);
+            videoLayout.Visibility = ViewStates.Visible;
+            pageLayout.Visibility = ViewStates.Gone;
+        }
+
+        public override void OnHideCustomView()
+        {
+            videoLayout.RemoveAllViews();
+            videoLayout.Visibility = ViewStates.Gone;
+            pageLayout.Visibility = ViewStates.Visible;
         }
     }
 }

@@ -396,6 +396,9 @@ namespace Android.Webkit
 
     public class WebChromeClient
     {
+        public virtual void OnShowCustomView(View view, ICustomViewCallback callback) { }
+        public virtual void OnHideCustomView() { }
+        public interface ICustomViewCallback { }
         public abstract class FileChooserParams { public static Uri[] ParseResult(int resultCode, Intent data) => resultCode == (int)Result.Ok && data?.Data != null ? new[] { data.Data } : null; }
     }
 
@@ -426,12 +429,13 @@ namespace Android.Webkit
         readonly List<string> history = new();
         readonly Dictionary<string, Java.Lang.Object> bridges = new();
         WebViewClient client = new();
+        WebChromeClient chrome;
         int at = -1;
         public readonly WebSettings Settings = new();
         public string Url => at < 0 ? null : history[at];
         public event EventHandler<DownloadEventArgs> Download;
         public void SetWebViewClient(WebViewClient c) => client = c;
-        public void SetWebChromeClient(WebChromeClient c) { }
+        public void SetWebChromeClient(WebChromeClient c) => chrome = c;
         public void AddJavascriptInterface(Java.Lang.Object obj, string interfaceName) => bridges[interfaceName] = obj;
         public void EvaluateJavascript(string script, IValueCallback resultCallback) => Device.Show("js: " + script);
         public void LoadUrl(string url) => Device.Post(() => Open(url, true));
@@ -442,11 +446,12 @@ namespace Android.Webkit
 
         // Stand-in only: what the page and its user do.
         public void Tap(string url) { if (!client.ShouldOverrideUrlLoading(this, url)) LoadUrl(url); }
+        public void Fullscreen(bool on) { if (on) chrome.OnShowCustomView(new View(), null); else chrome.OnHideCustomView(); }
         public void CallJs(string interfaceName, string method, string[] args)
         {
             var bridge = bridges[interfaceName];
-            var m = bridge.GetType().GetMethods().First(x => x.IsDefined(typeof(JavascriptInterfaceAttribute)) && x.GetCustomAttribute<Java.Interop.ExportAttribute>()?.Name == method);
-            m.Invoke(bridge, m.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType)).ToArray());
+            var m = bridge.GetType().GetMethods().FirstOrDefault(x => x.IsDefined(typeof(JavascriptInterfaceAttribute)) && x.GetCustomAttribute<Java.Interop.ExportAttribute>()?.Name == method);
+            m?.Invoke(bridge, m.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType)).ToArray());
         }
 
         void Open(string url, bool push)

@@ -48,13 +48,15 @@ namespace StandIn
 
         Phone() => commands = new Dictionary<string, Action<string[]>>
         {
-            ["open"] = a => App.NewIntent(Link(a[0])),
+            ["open"] = a => App.NewIntent(Link(a.FirstOrDefault() ?? "")),
             ["restart"] = a => { App.Pause(); App.Destroy(); Launch(Link(a.FirstOrDefault()), null); },
             ["recreate"] = a => { App.Pause(); var state = App.Save(); App.Destroy(); Launch(App.Intent, state); },
             ["share"] = a => App.NewIntent(Share(a.Select(File).ToArray())),
             ["sharetext"] = a => App.NewIntent(new Intent(Intent.ActionSend) { Type = "text/plain", ClipData = new ClipData("text", null, new ClipData.Item(a[0])) }.PutExtra(Intent.ExtraText, string.Join(" ", a))),
             ["tap"] = a => Web.Tap(a[0]),
             ["js"] = a => Web.CallJs("JSCS", a[0], a[1..]),
+            ["video"] = a => Web.Fullscreen(true),
+            ["endvideo"] = a => Web.Fullscreen(false),
             ["keyboard"] = a => { Device.Keyboard = a[0] == "open"; App.Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout(); },
             ["back"] = a => App.OnKeyUp(Keycode.Back, new KeyEvent()),
             ["longback"] = a => { App.OnKeyLongPress(Keycode.Back, new KeyEvent()); App.OnKeyUp(Keycode.Back, new KeyEvent { IsCanceled = true }); },
@@ -70,8 +72,8 @@ namespace StandIn
         public void Do(string line)
         {
             var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length > 0 && commands.TryGetValue(words[0], out var command)) command(words[1..]);
-            else Device.Show("commands: " + string.Join(" ", commands.Keys));
+            try { commands[words[0]](words[1..]); }
+            catch (Exception e) when (e is IndexOutOfRangeException or KeyNotFoundException) { Device.Show("commands: " + string.Join(" ", commands.Keys)); }
             Device.RunPosted();
         }
 
