@@ -25,6 +25,15 @@ namespace BrivaVel.Service
             this.pageLayout = pageLayout;
         }
 
+        public override bool OnShowFileChooser(WebView webView, IValueCallback filePathCallback, FileChooserParams fileChooserParams)
+        {
+            upload(FILECHOOSER_RESET, null);
+            upload(FILECHOOSER_RESULTCODE, filePathCallback);
+            MainActivity.mUploadMessage9 = filePathCallback;
+            activity.StartActivityForResult(fileChooserParams.CreateIntent(), MainActivity.REQUESTCODE_FileChooser);
+            return true;
+        }
+
         public override void OnShowCustomView(View view, ICustomViewCallback callback)
         {
             videoLayout.AddView(view);

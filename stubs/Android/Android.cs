@@ -23,7 +23,7 @@ namespace Android
         public static string DataDir = System.IO.Path.GetTempPath() + "brivavel-phone";
         public static bool Keyboard;
         static readonly Queue<Action> looper = new();
-        public static void Show(string line) { lock (A) Console.WriteLine(line); }
+        public static void Show(string line) => Console.WriteLine(line);
         internal static void Post(Action action) => looper.Enqueue(action);
         public static void RunPosted() { while (looper.TryDequeue(out var action)) action(); }
         internal static readonly XNamespace A = "http://schemas.android.com/apk/res/android";
@@ -57,7 +57,7 @@ namespace Java.Interop { public class ExportAttribute(string name) : Attribute {
 
 namespace Android.Net
 {
-    public class Uri(string value) : Java.Lang.Object, IParcelable
+    public class Uri(string value) : Java.Lang.Object
     {
         public static Uri Parse(string uriString) => new(uriString);
         public string Host => value.Contains("://") ? new System.Uri(value).Host : null;
@@ -67,7 +67,6 @@ namespace Android.Net
 
 namespace Android.OS
 {
-    public interface IParcelable { }
     public class Bundle { internal readonly Dictionary<string, object> Map = new(); public string GetString(string key) => Map.GetValueOrDefault(key) as string; }
     public enum BuildVersionCodes { O = 26, Tiramisu = 33 }
     public static class Build { public static class VERSION { public static readonly BuildVersionCodes SdkInt = BuildVersionCodes.Tiramisu; } }
@@ -122,12 +121,10 @@ namespace Android.Content
         internal string Value(string type, int id) => Directory.GetFiles(Device.App("Resources/values")).SelectMany(f => XElement.Load(f).Elements(type.ToLower())).First(e => (string)e.Attribute("name") == Name(type, id)).Value;
     }
 
-    public class Intent : Java.Lang.Object, IParcelable
+    public class Intent : Java.Lang.Object
     {
-        public const string ActionSend = "android.intent.action.SEND", ActionSendMultiple = "android.intent.action.SEND_MULTIPLE", ActionView = "android.intent.action.VIEW", CategoryDefault = "android.intent.category.DEFAULT";
-        public const string ExtraText = "android.intent.extra.TEXT", ExtraStream = "android.intent.extra.STREAM";
-        public Intent() { }
-        public Intent(string action, Uri uri = null) { Action = action; Data = uri; }
+        public const string ActionSend = "android.intent.action.SEND", ActionSendMultiple = "android.intent.action.SEND_MULTIPLE", ActionView = "android.intent.action.VIEW", ActionGetContent = "android.intent.action.GET_CONTENT", CategoryDefault = "android.intent.category.DEFAULT", ExtraText = "android.intent.extra.TEXT";
+        public Intent(string action = null, Uri uri = null) { Action = action; Data = uri; }
         public string Action, Type;
         public Uri Data;
         public ClipData ClipData;
@@ -137,8 +134,6 @@ namespace Android.Content
         public Intent AddFlags(ActivityFlags flags) => this;
         public Intent PutExtra(string name, string value) => Put(name, value);
         public Intent PutExtra(string name, long value) => Put(name, value);
-        public Intent PutExtra(string name, IParcelable value) => Put(name, value);
-        public Intent PutExtra(string name, IParcelable[] value) => Put(name, value);
         Intent Put(string name, object value) { Extras.Map[name] = value; return this; }
         public string GetStringExtra(string name) => Extras.GetString(name);
         public long GetLongExtra(string name, long defaultValue) => Extras.Map.GetValueOrDefault(name) as long? ?? defaultValue;
@@ -232,7 +227,6 @@ namespace Android.Views
 namespace Android.Widget
 {
     public class ProgressBar : View { }
-    public class TextView : View { }
     public class LinearLayout : ViewGroup { }
     public enum ToastLength { Short = 0, Long = 1 }
     public class Toast(string text)
@@ -254,12 +248,14 @@ namespace Android.App
         public readonly Window Window = new();
         // Stand-in only: what the system does with the activity, and what the phone reads of it.
         public string Screen;
+        int requestCode;
         public void Create(Intent intent, Bundle state) { Intent = intent; OnCreate(state); if (Intent == null) return; if (state != null) OnRestoreInstanceState(state); OnResume(); }
         public void Pause() => OnPause();
         public void Resume() { OnRestart(); OnResume(); }
         public void NewIntent(Intent intent) => OnNewIntent(intent);
         public Bundle Save() { var state = new Bundle(); OnSaveInstanceState(state); return state; }
         public void Destroy() => OnDestroy();
+        public void Answer(Result result, Intent data) { OnActivityResult(requestCode, result, data); Resume(); }
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnRestart() { }
@@ -297,6 +293,8 @@ namespace Android.App
             foreach (var child in e.Elements()) ((ViewGroup)view).AddView(Inflate(child));
             return view;
         }
+
+        public void StartActivityForResult(Intent intent, int requestCode) { Pause(); this.requestCode = requestCode; Device.Show("start for result: " + intent); }
 
         public void Finish() { Intent = null; Device.Show("finish: " + GetType().Name); OnDestroy(); }
     }
@@ -396,10 +394,11 @@ namespace Android.Webkit
 
     public class WebChromeClient
     {
+        public virtual bool OnShowFileChooser(WebView webView, IValueCallback filePathCallback, FileChooserParams fileChooserParams) => false;
         public virtual void OnShowCustomView(View view, ICustomViewCallback callback) { }
         public virtual void OnHideCustomView() { }
         public interface ICustomViewCallback { }
-        public abstract class FileChooserParams { public static Uri[] ParseResult(int resultCode, Intent data) => resultCode == (int)Result.Ok && data?.Data != null ? new[] { data.Data } : null; }
+        public class FileChooserParams { public Intent CreateIntent() => new Intent(Intent.ActionGetContent) { Type = "*/*" }; public static Uri[] ParseResult(int resultCode, Intent data) => resultCode == (int)Result.Ok && data?.Data != null ? new[] { data.Data } : null; }
     }
 
     public class CookieManager
@@ -423,7 +422,7 @@ namespace Android.Webkit
         public string GetMimeTypeFromExtension(string extension) => types.GetValueOrDefault(extension.ToLower());
     }
 
-    public class WebView : ViewGroup
+    public class WebView : ViewGroup, IValueCallback
     {
         static readonly HttpClient http = new(new HttpClientHandler { CookieContainer = CookieManager.Instance.Jar }) { Timeout = TimeSpan.FromSeconds(10) };
         readonly List<string> history = new();
@@ -446,6 +445,8 @@ namespace Android.Webkit
 
         // Stand-in only: what the page and its user do.
         public void Tap(string url) { if (!client.ShouldOverrideUrlLoading(this, url)) LoadUrl(url); }
+        public void Upload() => chrome.OnShowFileChooser(this, this, new WebChromeClient.FileChooserParams());
+        public void OnReceiveValue(Java.Lang.Object value) => Device.Show("page got files: " + (value?.Items.Length > 0 ? string.Join(" ", value.Items) : "none"));
         public void Fullscreen(bool on) { if (on) chrome.OnShowCustomView(new View(), null); else chrome.OnHideCustomView(); }
         public void CallJs(string interfaceName, string method, string[] args)
         {

@@ -35,6 +35,6 @@ namespace Plugin.Fingerprint
             Device.Show($"fingerprint: {config.Title} - {config.Reason}");
             return prompt.Task;
         }
-        public static void Answer(bool ok) => prompt?.TrySetResult(new() { Authenticated = ok, Status = ok ? "Succeeded" : "Failed", ErrorMessage = ok ? null : "Not recognized" });
+        public static void Answer(bool ok) => prompt?.TrySetResult(new() { Authenticated = ok });
     }
 }

@@ -51,10 +51,11 @@ namespace StandIn
             ["open"] = a => App.NewIntent(Link(a.FirstOrDefault() ?? "")),
             ["restart"] = a => { App.Pause(); App.Destroy(); Launch(Link(a.FirstOrDefault()), null); },
             ["recreate"] = a => { App.Pause(); var state = App.Save(); App.Destroy(); Launch(App.Intent, state); },
-            ["share"] = a => App.NewIntent(Share(a.Select(File).ToArray())),
+            ["share"] = a => App.NewIntent(new Intent(a.Length > 1 ? Intent.ActionSendMultiple : Intent.ActionSend) { Type = App.ContentResolver.GetType(File(a[0])), ClipData = Clip(a.Select(File).ToArray()) }),
             ["sharetext"] = a => App.NewIntent(new Intent(Intent.ActionSend) { Type = "text/plain", ClipData = new ClipData("text", null, new ClipData.Item(a[0])) }.PutExtra(Intent.ExtraText, string.Join(" ", a))),
             ["tap"] = a => Web.Tap(a[0]),
             ["js"] = a => Web.CallJs("JSCS", a[0], a[1..]),
+            ["pick"] = a => { Web.Upload(); App.Answer(a.Length > 0 ? Result.Ok : Result.Canceled, a.Length > 1 ? new Intent { ClipData = Clip(a.Select(File).ToArray()) } : new Intent { Data = a.Select(File).FirstOrDefault() }); },
             ["video"] = a => Web.Fullscreen(true),
             ["endvideo"] = a => Web.Fullscreen(false),
             ["keyboard"] = a => { Device.Keyboard = a[0] == "open"; App.Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout(); },
@@ -80,11 +81,6 @@ namespace StandIn
         void Launch(Intent intent, Bundle state) { App = new MainActivity(); App.Create(intent ?? new Intent(), state); }
         static Intent Link(string link) => link == null ? null : new Intent().PutExtra("rawopenurl", link);
         static Uri File(string path) => Uri.Parse("file://" + Path.GetFullPath(path));
-        Intent Share(Uri[] files)
-        {
-            var share = new Intent(files.Length > 1 ? Intent.ActionSendMultiple : Intent.ActionSend) { Type = App.ContentResolver.GetType(files[0]), ClipData = Clip(files) };
-            return files.Length > 1 ? share.PutExtra(Intent.ExtraStream, files) : share.PutExtra(Intent.ExtraStream, files[0]);
-        }
         static ClipData Clip(Uri[] files)
         {
             var clip = new ClipData("files", null, new ClipData.Item(files[0]));

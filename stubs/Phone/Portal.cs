@@ -3,7 +3,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using System.Threading.Tasks;
 using Android.Webkit;
 
@@ -53,11 +52,9 @@ namespace StandIn
                     response.AddHeader("Content-Disposition", $"attachment; filename=\"{part[2]}\"");
                 }
             }
-            else
+            else if (!session)
             {
-                if (!session) response.AddHeader("Set-Cookie", $"session={Guid.NewGuid():N}; Path=/");
-                response.ContentType = "text/html";
-                body = Encoding.UTF8.GetBytes($"<html><body>{WebUtility.HtmlEncode(request.Url.AbsolutePath)}</body></html>");
+                response.AddHeader("Set-Cookie", $"session={Guid.NewGuid():N}; Path=/");
             }
             response.OutputStream.Write(body);
             response.Close();

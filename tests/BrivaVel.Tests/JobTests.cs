@@ -23,13 +23,15 @@ namespace BrivaVel.Tests
         [InlineData("tap URL/a|recreate", "DoAppDisconnect();\nscreen: activity_main\n|/a (200)")]
         [InlineData("share DIR/a.txt DIR/BlockedFile DIR/b.png", "received a.txt (5 bytes, text/plain) item 0 of 3|b.png (3 bytes, image/png) item 2 of 3|!BlockedFile")]
         [InlineData("sharetext hi", "-0.txt (2 bytes, text/plain) item 0 of 1")]
+        [InlineData("pick DIR/a.txt|pick DIR/a.txt DIR/b.png|pick", "start for result: android.intent.action.GET_CONTENT */*\n|files: file://|/a.txt\n|files: file://|/a.txt file://|/b.png\n|files: none\n")]
         [InlineData("video|look|endvideo|look", "WebChromClient: Visible\nview mySwipeRefreshlayout: Gone|WebChromClient: Gone\nview mySwipeRefreshlayout: Visible")]
         [InlineData("js SetPreference BiometricEnabled 1|restart|look|finger fail|finger ok|look|finger none|restart|press", "web_view: Invisible|fingerprint: |web_view: Visible|[Cancel]|finish: MainActivity\n$")]
+        [InlineData("js SetTenantUrl URL/tenant1/|restart|longback|restart", "/tenant1/?isapp=|/?isapp=|/?isapp=", "--select")]
         [InlineData("finger none|js SetPreference BiometricEnabled 1|js SetPreference BiometricFallbackPasswordExpireEnabled 1|restart|look", "js: DoAutoLogout('android');\ntoast: |web_view: Visible")]
         [InlineData("js SetLoading true|look|js ShowDownloads", "progressBar: Visible|start: android.intent.action.VIEW_DOWNLOADS")]
-        public void CommandsShowOnScreen(string commands, string shown)
+        public void CommandsShowOnScreen(string commands, string shown, params string[] args)
         {
-            using var run = new Run();
+            using var run = new Run(args);
             run.Do(shown, commands.Split('|'));
         }
 
@@ -38,13 +40,6 @@ namespace BrivaVel.Tests
         {
             using var run = new Run("http://127.0.0.1:1/portal");
             Assert.EndsWith("toast: Wrong urlconfig!\nfinish: MainActivity\n", run.ToString());
-        }
-
-        [Fact]
-        public void TenantSetByTheSelectionPageIsLoadedOnRestart()
-        {
-            using var run = new Run("--select");
-            run.Do("/tenant1/?isapp=|/?isapp=|/?isapp=", "js SetTenantUrl URL/tenant1/", "restart", "longback", "restart");
         }
 
         [Fact]

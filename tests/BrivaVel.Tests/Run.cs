@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Text;
 using System.Threading;
 using StandIn;
 using Xunit;
@@ -10,9 +9,10 @@ using Xunit;
 namespace BrivaVel.Tests
 {
     // The phone and its portal in a fresh data folder holding a.txt and b.png, the portal holding a.txt too; ToString is what they printed.
-    public sealed class Run : TextWriter
+    public sealed class Run : IDisposable
     {
-        private readonly StringBuilder screen = new StringBuilder();
+        private readonly StringWriter screen = new StringWriter();
+        private readonly TextWriter writer;
         public readonly string Dir = Directory.CreateTempSubdirectory().FullName;
         public readonly Phone Phone;
 
@@ -22,20 +22,13 @@ namespace BrivaVel.Tests
             File.WriteAllText(Dir + "/phone-portal/a.txt", "alpha");
             File.Copy(Dir + "/phone-portal/a.txt", Dir + "/a.txt");
             File.WriteAllText(Dir + "/b.png", "png");
-            Console.SetOut(this);
+            Console.SetOut(writer = TextWriter.Synchronized(screen));
             Phone = Phone.Start(args, Dir + "/phone");
-        }
-
-        public override Encoding Encoding => Encoding.UTF8;
-
-        public override void Write(char value)
-        {
-            lock (screen) screen.Append(value);
         }
 
         public override string ToString()
         {
-            lock (screen) return screen.ToString();
+            lock (writer) return screen.ToString();
         }
 
         // Does the commands (URL/: the portal, DIR/: the folder) and waits until what they print holds the parts in that order ("text$": at the end, "!text": nowhere, "=text": all of it).
@@ -72,6 +65,6 @@ namespace BrivaVel.Tests
             return true;
         }
 
-        protected override void Dispose(bool disposing) => Phone.Dispose();
+        public void Dispose() => Phone.Dispose();
     }
 }
