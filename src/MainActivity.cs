@@ -137,7 +137,7 @@ namespace BrivaVel
             var urlToLoad = Helper.GetUrlToLoad(true) + "&cversion=" + MainActivity.cversion + "&cbuild=" + MainActivity.cbuild;
             var openurl = Intent.GetStringExtra("rawopenurl");
             if (openurl == null) openurl = urlToLoad;
-            if (openurl.StartsWith("http") && !IsAppHost(openurl))
+            if (openurl.StartsWith("http", StringComparison.InvariantCultureIgnoreCase) && !IsAppHost(openurl))
             {
                 InitialLoad(urlToLoad, savedInstanceState);
                 LoadUrlInExternalApp(openurl);
@@ -320,7 +320,7 @@ namespace BrivaVel
                                 {
                                     var filename = "";
                                     wb.Headers[HttpRequestHeader.ContentType] = "text/plain";
-                                    var response = wb.UploadData(string.Format("{0}/api/appsendto/{1}/{2}/{3}?filename={4}", url, guid, i, itemCount, filename), "POST", ASCIIEncoding.ASCII.GetBytes(extraText));
+                                    var response = wb.UploadData(string.Format("{0}/api/appsendto/{1}/{2}/{3}?filename={4}", url, guid, i, itemCount, filename), "POST", Encoding.UTF8.GetBytes(extraText));
                                     var r = Encoding.UTF8.GetString(response);
                                 }
                                 if (item.Uri != null && !item.Uri.ToString().Contains("BlockedFile", StringComparison.InvariantCultureIgnoreCase))
@@ -335,11 +335,11 @@ namespace BrivaVel
                                     }
                                     var mime = ContentResolver.GetType(item.Uri);
                                     wb.Headers[HttpRequestHeader.ContentType] = mime;
-                                    var stream = ContentResolver.OpenInputStream(item.Uri);
+                                    using var stream = ContentResolver.OpenInputStream(item.Uri);
 
                                     MemoryStream memStream = new MemoryStream();
                                     stream.CopyTo(memStream);
-                                    var response = wb.UploadData(string.Format("{0}/api/appsendto/{1}/{2}/{3}?filename={4}", url, guid, i, itemCount, filename), "POST", memStream.ToArray());
+                                    var response = wb.UploadData(string.Format("{0}/api/appsendto/{1}/{2}/{3}?filename={4}", url, guid, i, itemCount, Uri.EscapeDataString(filename)), "POST", memStream.ToArray());
                                     var r = Encoding.UTF8.GetString(response);
                                 }
                             }
@@ -378,7 +378,7 @@ namespace BrivaVel
                 {
                     openurl = Helper.GetUrlToLoad(false) + openurl;
                 }
-                if (openurl.StartsWith("http") && !IsAppHost(openurl))
+                if (openurl.StartsWith("http", StringComparison.InvariantCultureIgnoreCase) && !IsAppHost(openurl))
                 {
                     LoadUrlInExternalApp(openurl);
                 }
@@ -575,7 +575,7 @@ namespace BrivaVel
                 if ((int)resultCode == (int)Result.Ok)
                 {
                     var openurl = data.GetStringExtra("scaneddata");
-                    if (!string.IsNullOrWhiteSpace(openurl) && openurl.StartsWith("http"))
+                    if (!string.IsNullOrWhiteSpace(openurl) && openurl.StartsWith("http") && IsAppHost(openurl))
                     {
                         var urlWithToken = Helper.MergeUrlWithToken(this, openurl, false);
                         web_view.LoadUrl(urlWithToken);
@@ -605,7 +605,7 @@ namespace BrivaVel
                 return true;
             }
 
-            return base.OnKeyDown(keyCode, e);
+            return base.OnKeyUp(keyCode, e);
         }
 
         public override bool OnCreateOptionsMenu(IMenu menu)

@@ -266,7 +266,6 @@ namespace Android.App
         protected virtual void OnSaveInstanceState(Bundle outState) { }
         protected virtual void OnRestoreInstanceState(Bundle savedInstanceState) { }
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
-        public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e) => false;
         public virtual bool OnKeyUp(Keycode keyCode, KeyEvent e) => false;
         public virtual bool OnKeyLongPress(Keycode keyCode, KeyEvent e) => false;
         public virtual bool OnCreateOptionsMenu(IMenu menu) => false;

@@ -12,7 +12,7 @@ namespace BrivaVel.Tests
         // A job a row: the phone's commands, split at "|", and what they print, in that order.
         [Theory]
         [InlineData("restart", "notification channel: lorritia_android_channel|?isapp=android&cversion=1.0&cbuild=1&pushtoken=")]
-        [InlineData("open news/1|restart URL/news/2|open https://www.example.org/|open", "/news/1?pushtoken=|/news/2?pushtoken=|browser: https://www.example.org/\n$")]
+        [InlineData("open news/1|restart URL/news/2|restart HTTP://x.y/|open HTTP://x.y/|open", "/news/1?pushtoken=|/news/2?pushtoken=|browser: HTTP://x.y/|browser: HTTP://x.y/\n$")]
         [InlineData("tap URL/a|tap https://www.example.org/|tap mailto:a@b.org", "/a (200)\nbrowser: https://www.example.org/\nstart: android.intent.action.VIEW mailto:a@b.org\n$")]
         [InlineData("keyboard open|keyboard open|keyboard close", "=js: KeyboardShow('android');\njs: KeyboardHide('android');\n")]
         [InlineData("pause|resume", "=js: DoAppDisconnect();\njs: DoAppReconnect();\n")]
@@ -22,7 +22,7 @@ namespace BrivaVel.Tests
         [InlineData("tap http://127.0.0.1:1/|retry", "screen: error_screen|isapp=android&pushtoken=")]
         [InlineData("tap URL/a|recreate", "DoAppDisconnect();\nscreen: activity_main\n|/a (200)")]
         [InlineData("share DIR/a.txt DIR/BlockedFile DIR/b.png", "received a.txt (5 bytes, text/plain) item 0 of 3|b.png (3 bytes, image/png) item 2 of 3|!BlockedFile")]
-        [InlineData("sharetext hi", "-0.txt (2 bytes, text/plain) item 0 of 1")]
+        [InlineData("sharetext hé", "-0.txt (3 bytes, text/plain) item 0 of 1")]
         [InlineData("pick DIR/a.txt|pick DIR/a.txt DIR/b.png|pick", "start for result: android.intent.action.GET_CONTENT */*\n|files: file://|/a.txt\n|files: file://|/a.txt file://|/b.png\n|files: none\n")]
         [InlineData("video|look|endvideo|look", "WebChromClient: Visible\nview mySwipeRefreshlayout: Gone|WebChromClient: Gone\nview mySwipeRefreshlayout: Visible")]
         [InlineData("js SetPreference BiometricEnabled 1|restart|look|finger fail|finger ok|look|finger none|restart|press", "web_view: Invisible|fingerprint: |web_view: Visible|[Cancel]|finish: MainActivity\n$")]
