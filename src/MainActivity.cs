@@ -241,8 +241,6 @@ namespace BrivaVel
                 var fpAuth = await CrossFingerprint.Current.AuthenticateAsync(dialogConfig);
                 BiometricInProgress = false;
                 LastResume = DateTime.Now;
-                var status = fpAuth.Status;
-                var errmsg = fpAuth.ErrorMessage;
 
                 if (fpAuth.Authenticated)
                 {
@@ -320,8 +318,7 @@ namespace BrivaVel
                                 {
                                     var filename = "";
                                     wb.Headers[HttpRequestHeader.ContentType] = "text/plain";
-                                    var response = wb.UploadData(string.Format("{0}/api/appsendto/{1}/{2}/{3}?filename={4}", url, guid, i, itemCount, filename), "POST", Encoding.UTF8.GetBytes(extraText));
-                                    var r = Encoding.UTF8.GetString(response);
+                                    wb.UploadData(string.Format("{0}/api/appsendto/{1}/{2}/{3}?filename={4}", url, guid, i, itemCount, filename), "POST", Encoding.UTF8.GetBytes(extraText));
                                 }
                                 if (item.Uri != null && !item.Uri.ToString().Contains("BlockedFile", StringComparison.InvariantCultureIgnoreCase))
                                 {
@@ -339,8 +336,7 @@ namespace BrivaVel
 
                                     MemoryStream memStream = new MemoryStream();
                                     stream.CopyTo(memStream);
-                                    var response = wb.UploadData(string.Format("{0}/api/appsendto/{1}/{2}/{3}?filename={4}", url, guid, i, itemCount, Uri.EscapeDataString(filename)), "POST", memStream.ToArray());
-                                    var r = Encoding.UTF8.GetString(response);
+                                    wb.UploadData(string.Format("{0}/api/appsendto/{1}/{2}/{3}?filename={4}", url, guid, i, itemCount, Uri.EscapeDataString(filename)), "POST", memStream.ToArray());
                                 }
                             }
                         }
@@ -547,10 +543,7 @@ namespace BrivaVel
                                 var item = data.ClipData.GetItemAt(i);
                                 if (item.Uri != null) results.Add(item.Uri);
                             }
-                            Java.Lang.Object fromArray;
-                            Android.Net.Uri[] results11 = results.ToArray();
-                            fromArray = Java.Lang.Object.FromArray(results11);
-                            mUploadMessage.OnReceiveValue(fromArray);
+                            mUploadMessage.OnReceiveValue(Java.Lang.Object.FromArray(results.ToArray()));
                             mUploadMessage = null;
                             mCameraPhotoPath = null;
                         }
@@ -562,8 +555,7 @@ namespace BrivaVel
                         }else if (mCameraPhotoPath != null)
                         {
                             Android.Net.Uri[] results = { mCameraPhotoPath };
-                            var results1 = Java.Lang.Object.FromArray(results);
-                            mUploadMessage.OnReceiveValue(results1);
+                            mUploadMessage.OnReceiveValue(Java.Lang.Object.FromArray(results));
                             mUploadMessage = null;
                             mCameraPhotoPath = null;
                         }
@@ -650,8 +642,7 @@ namespace BrivaVel
         {
             try
             {
-                var XTask = Browser.OpenAsync(url, BrowserLaunchMode.SystemPreferred);
-                XTask.ConfigureAwait(false);
+                Browser.OpenAsync(url, BrowserLaunchMode.SystemPreferred).ConfigureAwait(false);
             }
             catch (Exception)
             {

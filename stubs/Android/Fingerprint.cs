@@ -12,7 +12,7 @@ namespace Plugin.Fingerprint.Abstractions
         public bool AllowAlternativeAuthentication;
     }
 
-    public class FingerprintAuthenticationResult { public bool Authenticated; public string Status, ErrorMessage; }
+    public class FingerprintAuthenticationResult { public bool Authenticated; }
 }
 
 namespace Plugin.Fingerprint
