@@ -115,7 +115,7 @@ namespace BrivaVel
             Window.ClearFlags(WindowManagerFlags.Fullscreen);
 
             // Workaround for ui flickering on keyboard close
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Window.SetBackgroundDrawable(new ColorDrawable(Android.Graphics.Color.White));
                 int color = ContextCompat.GetColor(this, Resource.Color.colorPrimaryDark);
@@ -405,7 +405,7 @@ namespace BrivaVel
             web_view.Settings.AllowContentAccess = true;
             web_view.Settings.AllowFileAccess = true;
             web_view.Settings.CacheMode = CacheModes.Normal;
-            var client2 = new Service.LorritiaWebViewClient(this, new Service.LorritiaWebViewClient.WebViewError(ShowErrorPage), progressBar);
+            var client2 = new Service.LorritiaWebViewClient(this, ShowErrorPage, progressBar);
             client2.SetUA(web_view.Settings.UserAgentString);
             web_view.SetWebViewClient(client2);
             web_view.SetWebChromeClient(client);
@@ -419,7 +419,7 @@ namespace BrivaVel
             }
 
             web_view.Download += Web_view_Download;
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 CookieManager.Instance.SetAcceptThirdPartyCookies(web_view, true);
             }
@@ -530,7 +530,7 @@ namespace BrivaVel
         {
             if (REQUESTCODE_FileChooser == requestCode)
             {
-                if ((int)resultCode == (int)Result.Ok)
+                if (resultCode == Result.Ok)
                 {
                     if (null == mUploadMessage) mUploadMessage = mUploadMessage9;
                     if (null != mUploadMessage)
@@ -564,7 +564,7 @@ namespace BrivaVel
             }
             if (REQUESTCODE_QrScanner == requestCode)
             {
-                if ((int)resultCode == (int)Result.Ok)
+                if (resultCode == Result.Ok)
                 {
                     var openurl = data.GetStringExtra("scaneddata");
                     if (!string.IsNullOrWhiteSpace(openurl) && openurl.StartsWith("http") && IsAppHost(openurl))

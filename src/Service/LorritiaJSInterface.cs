@@ -1,4 +1,3 @@
-using Android.App;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
@@ -12,9 +11,9 @@ namespace BrivaVel.Service
         private readonly MainActivity activity;
         private readonly ProgressBar progressBar;
 
-        public LorritiaJSInterface(Activity activity, ProgressBar progressBar)
+        public LorritiaJSInterface(MainActivity activity, ProgressBar progressBar)
         {
-            this.activity = (MainActivity)activity;
+            this.activity = activity;
             this.progressBar = progressBar;
         }
 

@@ -1,5 +1,4 @@
 using System;
-using Android.App;
 using Android.Content;
 using Android.Graphics;
 using Android.Views;
@@ -12,12 +11,12 @@ namespace BrivaVel.Service
     {
         public delegate void WebViewError();
 
-        private readonly Activity activity;
+        private readonly MainActivity activity;
         private readonly WebViewError onError;
         private readonly ProgressBar progressBar;
         private string userAgent;
 
-        public LorritiaWebViewClient(Activity activity, WebViewError onError, ProgressBar progressBar)
+        public LorritiaWebViewClient(MainActivity activity, WebViewError onError, ProgressBar progressBar)
         {
             this.activity = activity;
             this.onError = onError;
@@ -38,7 +37,7 @@ namespace BrivaVel.Service
             }
             if (!MainActivity.IsAppHost(url))
             {
-                ((MainActivity)activity).LoadUrlInExternalApp(url);
+                activity.LoadUrlInExternalApp(url);
                 return true;
             }
             var googleSignIn = Android.Net.Uri.Parse(url).Host.ToLower().StartsWith("accounts.google.");

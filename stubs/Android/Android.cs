@@ -68,7 +68,7 @@ namespace Android.Net
 namespace Android.OS
 {
     public class Bundle { internal readonly Dictionary<string, object> Map = new(); public string GetString(string key) => Map.GetValueOrDefault(key) as string; }
-    public enum BuildVersionCodes { O = 26, Tiramisu = 33 }
+    public enum BuildVersionCodes { Lollipop = 21, O = 26, Tiramisu = 33 }
     public static class Build { public static class VERSION { public static readonly BuildVersionCodes SdkInt = BuildVersionCodes.Tiramisu; } }
     public static class Environment { public const string DirectoryDownloads = "Download"; }
 }
