@@ -393,7 +393,7 @@ namespace BrivaVel
                 urlToLoad = Helper.GetUrlToLoad(false) + urlToLoad;
             }
             SetContentView(Resource.Layout.activity_main);
-            var client = new Service.LorritiaWebChromeClient(this,
+            var chromeClient = new Service.LorritiaWebChromeClient(this,
             (resultcode, uploadMsg) => { if (resultcode == Service.LorritiaWebChromeClient.FILECHOOSER_RESET) { mUploadMessage?.OnReceiveValue(null); mUploadMessage = null; } if (resultcode == Service.LorritiaWebChromeClient.FILECHOOSER_RESULTCODE) { mUploadMessage = uploadMsg; } },
             FindViewById<Android.Widget.LinearLayout>(Resource.Id.myLinearLayoutWebChromClient),
             FindViewById<SwipeRefreshLayout>(Resource.Id.mySwipeRefreshlayout));
@@ -405,10 +405,10 @@ namespace BrivaVel
             web_view.Settings.AllowContentAccess = true;
             web_view.Settings.AllowFileAccess = true;
             web_view.Settings.CacheMode = CacheModes.Normal;
-            var client2 = new Service.LorritiaWebViewClient(this, ShowErrorPage, progressBar);
-            client2.SetUA(web_view.Settings.UserAgentString);
-            web_view.SetWebViewClient(client2);
-            web_view.SetWebChromeClient(client);
+            var webViewClient = new Service.LorritiaWebViewClient(this, ShowErrorPage, progressBar);
+            webViewClient.SetUA(web_view.Settings.UserAgentString);
+            web_view.SetWebViewClient(webViewClient);
+            web_view.SetWebChromeClient(chromeClient);
 
             // Enable communication between web_site and Android
             web_view.AddJavascriptInterface(new Service.LorritiaJSInterface(this, progressBar), "JSCS");
@@ -523,7 +523,7 @@ namespace BrivaVel
         }
 
         private IValueCallback mUploadMessage;
-        public static IValueCallback mUploadMessage9 = null;
+        public static IValueCallback mFilePathCallback = null;
         public static Android.Net.Uri mCameraPhotoPath = null;
 
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
@@ -532,7 +532,7 @@ namespace BrivaVel
             {
                 if (resultCode == Result.Ok)
                 {
-                    if (null == mUploadMessage) mUploadMessage = mUploadMessage9;
+                    if (null == mUploadMessage) mUploadMessage = mFilePathCallback;
                     if (null != mUploadMessage)
                     {
                         if (data != null && data.ClipData != null && data.ClipData.ItemCount > 0)
@@ -581,7 +581,7 @@ namespace BrivaVel
                 mUploadMessage.OnReceiveValue(null);
                 mUploadMessage = null;
             }
-            mUploadMessage9 = null;
+            mFilePathCallback = null;
         }
 
         public override bool OnKeyUp([GeneratedEnum] Keycode keyCode, KeyEvent e)

@@ -29,7 +29,7 @@ namespace BrivaVel.Service
         {
             upload(FILECHOOSER_RESET, null);
             upload(FILECHOOSER_RESULTCODE, filePathCallback);
-            MainActivity.mUploadMessage9 = filePathCallback;
+            MainActivity.mFilePathCallback = filePathCallback;
             activity.StartActivityForResult(fileChooserParams.CreateIntent(), MainActivity.REQUESTCODE_FileChooser);
             return true;
         }
