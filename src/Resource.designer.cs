@@ -44,17 +44,10 @@ namespace BrivaVel {
 			}
 		}
 		
-		public class Color {
+		public partial class Color {
 			
 			// aapt resource value: 0x7f060000
 			public const int colorPrimaryDark = 2131099648;
-			
-			static Color() {
-				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
-			}
-			
-			private Color() {
-			}
 		}
 		
 		public class Id {
